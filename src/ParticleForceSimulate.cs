@@ -1,0 +1,25 @@
+using UnityEngine;
+using System;
+using System.Collections;
+
+[Serializable]
+public class ParticleForceSimulate : MonoBehaviour
+{
+	private ParticleSystem myParticle;
+
+	public ParticleForceSimulate()
+	{
+	}
+
+	public virtual IEnumerator Start()
+	{
+		myParticle = GetComponent<ParticleSystem>();
+		while (true)
+		{
+			// The system is stepped manually by real time so particles keep moving while the time
+			// scale is near zero.
+			myParticle.Simulate(TimeManager.GetRealDeltaTime());
+			yield return new WaitForSeconds(TimeManager.GetRealDeltaTime());
+		}
+	}
+}

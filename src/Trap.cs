@@ -1,0 +1,53 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Boo.Lang;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+
+[Serializable]
+public class Trap : MonoBehaviour
+{
+    public Transform Ammo;
+    public float LifeTime;
+    public float Size;
+    public float ManaUsage;
+
+    public virtual void OnEnable()
+    {
+        transform.localScale = Vector3.one * Size;
+        // Mana stays locked while enabled; OnDisable releases the same amount, so ManaUsage must
+        // not change in between.
+        Mana.LockMana(ManaUsage);
+        StartCoroutine_Auto(Lifetime());
+    }
+
+    public virtual void OnDisable()
+    {
+        Mana.LockMana(-ManaUsage);
+    }
+
+    public virtual IEnumerator Lifetime()
+    {
+        yield return new WaitForSeconds(LifeTime);
+        Suicide();
+    }
+
+    /// <summary>
+    /// Any contact with a collider carrying a NavMeshAgent sets the trap off.
+    /// </summary>
+    public virtual void OnCollisionEnter(Collision c)
+    {
+        foreach (var ua in c.contacts)
+            if (ua.otherCollider.GetComponent(typeof(NavMeshAgent)))
+                Suicide();
+    }
+
+    public virtual void Suicide()
+    {
+        // Spawns the payload before despawning so it takes the trap's last position and rotation.
+        PoolManager.Spawn(Ammo, transform.position, transform.rotation);
+        PoolManager.Despawn(transform);
+    }
+}
