@@ -288,6 +288,31 @@ public class Enemy : MonoBehaviour
 		return defaultSpeed*SpeedModifier;
 	}
 
+	/// <summary>
+	/// Sent by Health; turns off what OnEnable turns back on, and despawns once the death emitter
+	/// has played out.
+	/// </summary>
+	public virtual void Death()
+	{
+		if(isDead)
+			return;
+
+		isDead				=	true;
+		collider.enabled	=	false;
+		nav.enabled			=	false;
+		myRenderer.enabled	=	false;
+
+		float delay			=	0;
+		if(health.DeathEmitter)
+		{
+			health.DeathEmitter.Play();
+			delay			=	health.DeathEmitter.startLifetime;
+		}
+
+		Drop();
+		PoolManager.Despawn(transform, delay);
+	}
+
 	public virtual void Drop()
 	{
 		// One drop in five also spawns a health orb.

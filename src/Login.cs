@@ -9,9 +9,9 @@ public class Login : MonoBehaviour
 {
 	private String username;
 	private String password;
-	private User currentUser;
+	protected User currentUser;
 	private String errorMessage;
-	private int state;
+	protected int state;
 		
 	public Login ()
 	{

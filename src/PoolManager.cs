@@ -13,6 +13,7 @@ public partial class PoolManager : MonoBehaviour
 	public static PoolManager _Instance;
 
 	public Transform GlobalParent;
+	[SerializeField] private Prefab[] prefabs;
 	private Dictionary<string, List<Transform>> pool;
 
 	[NonSerialized]
