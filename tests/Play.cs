@@ -16,7 +16,7 @@ public abstract class Play
 	protected Play()
 	{
 		Player.Reset();
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-prefs.json");
+		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId + ".json");
 		PlayerPrefs.DeleteAll();
 		GameManager.isFreezed = true;
 		GameManager.CurrentWave = 0;
