@@ -172,7 +172,7 @@ public static class Scenes
 		Box(crate, Vector3.one);
 		crate.AddComponent<ExplodeMesh>().explodedPrefab = pieces.transform;
 		var fence = Make("Fence").AddComponent<ArrayModifier>();
-		fence.Points = new[] { new Vector3(-10, -0.2f, 12), new Vector3(0, -0.2f, 14), new Vector3(10, -0.2f, 12) }.Select(p => Make("FencePoint", p, fence.transform).transform).ToArray();
+		fence.Points = new[] { new Vector3(-10, 0, 12), new Vector3(0, 0, 14), new Vector3(10, 0, 12) }.Select(p => Make("FencePoint", p, fence.transform).transform).ToArray();
 		fence.StartEnd = Make("Post", Vector3.zero, fence.transform).transform;
 		fence.Middle = Make("Rail", Vector3.zero, fence.transform).transform;
 		fence.CreateArray();
