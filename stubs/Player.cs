@@ -199,6 +199,7 @@ namespace UnityEngine
 				Load(level);
 			}
 			events.Clear();
+			GUI.typed = null;
 			Input.down.Clear();
 			Input.up.Clear();
 			Input.axes["Mouse X"] = Input.axes["Mouse Y"] = 0;
