@@ -244,6 +244,7 @@ public class Enemy : MonoBehaviour
 				{
 					b		=	new Buff();
 					b.Type	=	"speed";
+					b.Time	=	0;
 					debuffs["speed"]	=	b;
 
 					color	=	Color.blue;
@@ -266,6 +267,8 @@ public class Enemy : MonoBehaviour
 				{
 					b		=	new Buff();
 					b.Type	=	"fire";
+					b.Time	=	0;
+					b.Amount=	0;
 					debuffs["fire"]	=	b;
 
 					color	=	Color.red;

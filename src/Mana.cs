@@ -24,6 +24,8 @@ public class Mana : MonoBehaviour
 		// Only the most recently enabled Mana is reachable through the static accessors.
 		_Instance = this;
 		CurrentMana = MaxMana;
+		// Respawn sends OnEnable again; one refill runs at a time.
+		StopAllCoroutines();
 		StartCoroutine(Refill());
 	}
 

@@ -73,7 +73,7 @@ using System;
 		// to -1 keeps a second call from advancing the wave twice.
 		if (_EnemyCount == 0 || globalParent.childCount == 0) {
 			_EnemyCount = -1;
-			GameManager._GlobalSave.Wave += 1;
+			GameManager._GlobalSave.Wave = GameManager.CurrentWave + 1;
 			GameManager.CurrentWave++;
 			GameManager._Instance.accountManager.Save();
 		}

@@ -264,6 +264,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
+		public void StopAllCoroutines() => Player.StopCoroutines(gameObject, this);
 	}
 
 	public class YieldInstruction { }

@@ -222,10 +222,16 @@ namespace UnityEngine
 			if (mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnEnable");
 		}
 
+		internal static void StopCoroutines(GameObject go, MonoBehaviour owner = null)
+		{
+			foreach (var co in coroutines)
+				if (ReferenceEquals(co.owner.gameObject, go) && (owner == null || ReferenceEquals(co.owner, owner))) co.done = true;
+		}
+
 		/// <summary>OnDisable for the object and its active children; their coroutines stop.</summary>
 		internal static void Deactivate(GameObject go)
 		{
-			foreach (var co in coroutines) if (ReferenceEquals(co.owner.gameObject, go)) co.done = true;
+			StopCoroutines(go);
 			foreach (var c in go.components.ToArray())
 				if (c is MonoBehaviour mb && mb.awoken && mb.enabled && !mb.destroyed) Call(mb, "OnDisable");
 			foreach (var child in go.transform.children.ToArray())
