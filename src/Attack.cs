@@ -134,7 +134,7 @@ public class Attack : MonoBehaviour
 			// relative to the projectile's size.
 			if (KnockBack == -1)
 			{
-				var velocity = (agent.transform.position - transform.position).normalized * (1 / ((transform.position - agent.transform.position).magnitude / transform.localScale.x / 2));
+				var velocity = (transform.position - agent.transform.position).normalized * (1 / ((transform.position - agent.transform.position).magnitude / transform.localScale.x / 2));
 				agent.velocity = velocity;
 			}
 			if ((Buffs as Array).Length > 0)
@@ -159,7 +159,7 @@ public class Attack : MonoBehaviour
 			{
 				// The distance is clamped to at least 0.1 so the inverse cannot blow up at the
 				// center; vertical velocity is kept.
-				var velocity2 = (r.transform.position - transform.position).normalized * (1 / (Mathf.Clamp((transform.position - r.transform.position).magnitude, 0.1f, transform.localScale.x) / transform.localScale.x / 2));
+				var velocity2 = (transform.position - r.transform.position).normalized * (1 / (Mathf.Clamp((transform.position - r.transform.position).magnitude, 0.1f, transform.localScale.x) / transform.localScale.x / 2));
 				velocity2.y = r.velocity.y;
 				r.velocity = velocity2;
 			}

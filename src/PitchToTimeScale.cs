@@ -17,6 +17,6 @@ public class PitchToTimeScale : MonoBehaviour
 		
 		public virtual void Update ()
 		{
-			audioSource.pitch = 0.5f + Mathf.Clamp(TimeManager.GetSmoothTimeScale(), 0f, 0.1f) / 2;
+			audioSource.pitch = 0.5f + Mathf.Clamp(TimeManager.GetSmoothTimeScale(), 0f, 1f) / 2;
 		}
 }
