@@ -14,6 +14,12 @@ public class TimeManager : MonoBehaviour
 	private float	timeScale				=	1;
 	public float	smoothTimeScale			=	1;
 
+	public virtual void Awake()
+	{
+		// The first real delta is measured from when this manager appears, not from startup.
+		lastRealDeltaTime	=	Time.realtimeSinceStartup;
+	}
+
 	public virtual void Update()
 	{
 		// Real delta is measured from the wall clock, so it keeps moving while the game is paused.
