@@ -370,7 +370,6 @@ namespace UnityEngine
 	{
 		/// <summary>Loads the scene at the end of the frame, as the engine does.</summary>
 		public static void LoadLevel(int index) => Player.pendingLevel = index;
-		public static int loadedLevel { get; internal set; }
 	}
 
 	/// <summary>Kept in one JSON file (path settable, by default in the working folder), written on

@@ -12,8 +12,7 @@ namespace UnityEngine
 	public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space, UpArrow, DownArrow, RightArrow, LeftArrow,
-		KeypadMinus, KeypadPlus, RightShift, LeftShift, RightControl, LeftControl
+		Return, Escape, RightArrow, LeftArrow, KeypadMinus, KeypadPlus, RightShift, LeftShift, RightControl
 	}
 
 	public class Event

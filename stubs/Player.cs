@@ -37,7 +37,6 @@ namespace UnityEngine
 		public static void Load(int level)
 		{
 			foreach (var o in objects.Where(o => o.transform.parent == null && !o.kept).ToList()) Object.DestroyImmediate(o);
-			Application.loadedLevel = level;
 			int first = objects.Count;
 			suppress++;
 			try { scenes[level](); }
