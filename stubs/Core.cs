@@ -373,7 +373,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Kept in one JSON file (path settable, by default in the working folder), written on
-	/// every change so accounts, saves and settings last between runs.</summary>
+	/// Save and when the player's input ends, so accounts, saves and settings last between runs.</summary>
 	public static class PlayerPrefs
 	{
 		class Store { public Dictionary<string, int> Ints { get; set; } = new(); public Dictionary<string, string> Strings { get; set; } = new(); }
@@ -385,11 +385,11 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) => Data.Ints.TryGetValue(key, out var v) ? v : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Data.Strings.TryGetValue(key, out var v) ? v : defaultValue;
-		public static void SetInt(string key, int value) { Data.Ints[key] = value; Save(); }
-		public static void SetString(string key, string value) { Data.Strings[key] = value; Save(); }
+		public static void SetInt(string key, int value) => Data.Ints[key] = value;
+		public static void SetString(string key, string value) => Data.Strings[key] = value;
 		public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Strings.ContainsKey(key);
-		public static void DeleteKey(string key) { Data.Ints.Remove(key); Data.Strings.Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); Save(); }
+		public static void DeleteKey(string key) { Data.Ints.Remove(key); Data.Strings.Remove(key); }
+		public static void DeleteAll() => store = new Store();
 		public static void Save() => File.WriteAllText(file, JsonSerializer.Serialize(Data));
 	}
 }

@@ -69,6 +69,7 @@ namespace UnityEngine
 		{
 			string line;
 			while ((line = input.ReadLine()) != null) Command(line);
+			PlayerPrefs.Save();
 		}
 
 		public static void Command(string line)

@@ -18,6 +18,7 @@ public class MenuTests : Play
 	static void NewRun()
 	{
 		Player.Reset();
+		PlayerPrefs.Save();
 		PlayerPrefs.path = PlayerPrefs.path;
 		Player.Load(1);
 	}
