@@ -19,7 +19,6 @@ namespace UnityEngine
 		string objectName = string.Empty;
 
 		public virtual string name { get => objectName; set => objectName = value; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name;
 
 		static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
