@@ -9,7 +9,6 @@ using Xunit;
 /// </summary>
 public class MenuTests : Play
 {
-	static void Register(string user) => Run("click 150 75", "click 50 15", "type " + user, "click 50 45", "type pw", "click 50 75");
 	static void LogIn(string user, string password = "pw") => Run("click 50 15", "type " + user, "click 50 45", "type " + password, "click 50 75");
 	static GlobalSave Disk(string user = "bob") => Prefs.Load<GlobalSave>("save-" + user, null);
 	static GameManager Game => GameManager._Instance;

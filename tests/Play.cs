@@ -41,12 +41,15 @@ public abstract class Play
 		return output.ToString();
 	}
 
+	/// <summary>Registers the user with password "pw" through Login's form.</summary>
+	protected static void Register(string user) => Run("click 150 75", "click 50 15", "type " + user, "click 50 45", "type pw", "click 50 75");
+
 	/// <summary>Scene 1 with a new account that picked a class, the menu closed.</summary>
 	protected static void StartPlaying(string hero = "Mage", string user = "bob")
 	{
 		PlayerPrefs.SetInt("tutorial", 1);
 		Player.Load(1);
-		Run("click 150 75", "click 50 15", "type " + user, "click 50 45", "type pw", "click 50 75");
+		Register(user);
 		Run(hero == "Mage" ? "click 50 75" : "click 150 75", "frames 2", "key Escape", "frames 2");
 	}
 }
