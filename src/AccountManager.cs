@@ -7,7 +7,7 @@ using UnityEngine;
 [System.Serializable]
 public class AccountManager : Login
 {
-	// 0 draws Login, 1 is playing; MainMenu sets a negative value to log out.
+	// 0 draws Login, 1 is playing; MainMenu sets a negative value to log out, which also closes it.
 	public int			isLoggedIn;
 
 	private User		loadedUser;
@@ -19,6 +19,9 @@ public class AccountManager : Login
 			state			=	0;
 			currentUser		=	null;
 			isLoggedIn		=	0;
+			GetComponent<MainMenu>().enabled	=	false;
+			// As before the first login: nothing plays, so losing focus opens no menu.
+			GameManager.isFreezed	=	true;
 		}
 
 		if(isLoggedIn != 0)

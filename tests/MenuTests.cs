@@ -217,9 +217,15 @@ public class MenuTests : Play
 		var saved = Disk("ann");
 		Assert.Equal((-1, 0, 0f), (saved.Class, saved.Wave, saved.Money));
 		Assert.False(Game.Archer.activeSelf);
-		Assert.Contains("TextField (0,0,200,30) ann", Screen());
+		var s = Screen();
+		Assert.Contains("TextField (0,0,200,30) ann", s);
+		Assert.DoesNotContain("Delete save", s);
 		Run("click 50 75");
 		Assert.Contains("Archer", Screen());
+		Run("click 150 75", "frames 2");
+		s = Screen();
+		Assert.Contains("RESUME", s);
+		Assert.Contains("timeScale 0.0001", s);
 	}
 
 	[Fact]
@@ -248,7 +254,11 @@ public class MenuTests : Play
 		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
 		Assert.InRange(Disk().Position.x, 1, 5);
 		Assert.False(Game.Mage.activeSelf);
-		Assert.Contains("Button (0,60,100,30) Login", Screen());
+		var s = Screen();
+		Assert.Contains("Button (0,60,100,30) Login", s);
+		Assert.DoesNotContain("LOGOUT", s);
+		Run("focus 0");
+		Assert.DoesNotContain("RESUME", Screen());
 		Run("click 50 75", "frames 2", "key Escape");
 		Assert.Contains("Press Enter to start Wave 1", Screen());
 		Assert.True(Game.Mage.activeSelf);
