@@ -118,7 +118,9 @@ public static class Scenes
 
 		var enemy = Prefab("Enemy", EnemyLayer, "Enemy");
 		Box(enemy, new Vector3(1, 1.8f, 1));
-		enemy.AddComponent<NavMeshAgent>().speed = 3;
+		var enemyAgent = enemy.AddComponent<NavMeshAgent>();
+		enemyAgent.speed = 3;
+		enemyAgent.baseOffset = 1;
 		var looks = Make("Looks", Vector3.zero, enemy.transform);
 		foreach (var name in new[] { "Goblin", "Orc", "Troll" })
 			Make(name, Vector3.zero, looks.transform);
@@ -182,7 +184,9 @@ public static class Scenes
 	{
 		var hero = Make(name, Vector3.up, tag: "Player", layer: PlayerLayer);
 		Box(hero, new Vector3(1, 1.8f, 1));
-		hero.AddComponent<NavMeshAgent>().speed = 5;
+		var agent = hero.AddComponent<NavMeshAgent>();
+		agent.speed = 5;
+		agent.baseOffset = 1;
 		hero.AddComponent<Health>().PopupPrefab = popup;
 		hero.AddComponent<Mana>();
 		var movement = hero.AddComponent<CharacterMovement>();

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's physics, navigation and camera (namespace UnityEngine): every
 // collider is an axis-aligned box, rigidbodies move by velocity and gravity, agents walk straight
-// to their destination. No solver and no navmesh; see README.md.
+// to their destination on the ground beneath them. No solver and no navmesh; see README.md.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -185,12 +185,13 @@ namespace UnityEngine
 		static void Set(ref Vector3 v, int k, float f) { if (k == 0) v.x = f; else if (k == 1) v.y = f; else v.z = f; }
 	}
 
-	/// <summary>Walks straight toward its destination at its speed, keeping its height; a velocity
-	/// set from outside moves it and dies away.</summary>
+	/// <summary>Walks straight toward its destination at its speed, standing on the ground beneath it
+	/// plus its baseOffset; a velocity set from outside moves it and dies away.</summary>
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
 		public float acceleration = 8;
+		public float baseOffset;
 		Vector3 target, walk, push;
 		bool hasTarget, stopped;
 
@@ -209,6 +210,10 @@ namespace UnityEngine
 				walk = to.normalized * Math.Min(speed, to.magnitude / dt);
 			var move = velocity * dt;
 			transform.position += new Vector3(move.x, 0, move.z);
+			// The colliders of the Default layer (ground and scenery) stand for the navmesh; the ray
+			// starts a little above the centre so that a centre lying on the ground still finds it.
+			if (Physics.Raycast(transform.position + Vector3.up * 0.01f, -Vector3.up, out var ground, float.PositiveInfinity, 1))
+				transform.position = new Vector3(transform.position.x, ground.point.y + baseOffset, transform.position.z);
 			push = Vector3.MoveTowards(push, Vector3.zero, acceleration * dt);
 		}
 	}

@@ -226,6 +226,8 @@ public class MenuTests : Play
 		s = Screen();
 		Assert.Contains("RESUME", s);
 		Assert.Contains("timeScale 0.0001", s);
+		// The fresh save puts the hero at the origin; it stands on the ground, its centre 1 above.
+		Assert.Equal(new Vector3(0, 1, 0), Game.Archer.transform.position);
 	}
 
 	[Fact]
