@@ -44,8 +44,9 @@ public static class Scenes
 		var skin = new GUISkin { name = "Skin", customStyles = new[] { new GUIStyle { name = "Invisible" }, new GUIStyle { name = "ButtonHovered" } } };
 
 		Make("DynamicParent");
-		var camera = Make("Main Camera", new Vector3(0, 13, -8), tag: "MainCamera");
-		camera.transform.rotation = Quaternion.Euler(55, 0, 0);
+		// The camera looks straight down on the hero, which stays at the screen's centre.
+		var camera = Make("Main Camera", new Vector3(0, 13, 0), tag: "MainCamera");
+		camera.transform.rotation = Quaternion.Euler(90, 0, 0);
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraFollow>();
 		camera.AddComponent<ColorCorrectionCurves>();
@@ -72,7 +73,7 @@ public static class Scenes
 		var arrow = Shot("Arrow", PlayerShot, 25, 30, 2);
 		var fireball = Shot("Fireball", PlayerShot, 15, 15, 3, new Buff { Type = "fire", Amount = 10, Time = 3 });
 		var frost = Shot("FrostBolt", PlayerShot, 10, 15, 3, new Buff { Type = "speed", Amount = 2, Time = 3 });
-		var falling = Shot("FallingArrow", PlayerShot, 30, 0, 4);
+		var falling = Shot("FallingArrow", PlayerShot, 30, 0, 6);
 		falling.HasFixedDirection = false;
 		falling.rigidbody.useGravity = true;
 		falling.gameObject.AddComponent<LookAtVelocity>();
@@ -205,7 +206,7 @@ public static class Scenes
 		wheel.Background2 = Art("Wheel", 600, 600);
 		wheel.Background3 = Art("WheelSlot", 600, 600);
 		wheel.Pointer = Art("Pointer", 32, 32);
-		Make("Follow", new Vector3(0, 13, -7), hero.transform).transform.rotation = Quaternion.Euler(55, 0, 0);
+		Make("Follow", new Vector3(0, 13, 0), hero.transform);
 		hero.SetActive(false);
 		return hero;
 	}

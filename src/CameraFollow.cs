@@ -11,7 +11,7 @@ public class CameraFollow : MonoBehaviour
 		if(GameManager.isFreezed)
 			return;
 
+		// Only the position: the camera keeps its own rotation, so the hero's turning does not turn it.
 		transform.position	=	target.position;
-		transform.rotation	=	target.rotation;
 	}
 }

@@ -186,7 +186,7 @@ public class CombatTests : Play
 		float lost = 100 - health.CurrentHealth;
 		Assert.InRange(lost, 18, 22);
 		var popup = GameObject.Find("Popup(Clone)");
-		Assert.Contains("GUIText (0.5, 0.4) -" + lost, Screen());
+		Assert.Contains("GUIText (0.5, 0.5) -" + lost, Screen());
 		float y = popup.transform.position.y;
 		Run("wait 0.5");
 		Assert.True(popup.transform.position.y > y);
@@ -300,7 +300,7 @@ public class CombatTests : Play
 	public void AimFollowsTheStickFire1RepeatsAfterItsDelayAndFire2SpendsMana()
 	{
 		StartPlaying();
-		Run("mouse 400 0", "axis Gamepad Horizontal 1", "wait 1.5", "axis Gamepad Horizontal 0");
+		Run("mouse 700 300", "axis Gamepad Horizontal 1", "wait 1.5", "axis Gamepad Horizontal 0");
 		Assert.True(Hero.transform.forward.x > 0.95f);
 		Run("hold Fire1", "frames 19", "release Fire1");
 		Assert.Equal(2, Count("MagicBolt(Clone)"));

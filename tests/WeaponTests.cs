@@ -204,8 +204,8 @@ public class WeaponTests : Play
 	{
 		StartPlaying();
 		var shots = Catch();
-		// Aimed farther than the storm's radius, so every arrow has a way to go.
-		Run("mouse 400 218");
+		// Aimed at the screen's corner, as far as the mouse reaches: every arrow still lands.
+		Run("mouse 799 0");
 		Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var aim, 100);
 		Random.seed = 7;
 		var storm = Spawn(W(2).Prefab, 0, 0);
@@ -213,8 +213,9 @@ public class WeaponTests : Play
 		var arrows = Live(shots, "FallingArrow");
 		Assert.Equal(12, arrows.Count);
 		Assert.False(storm.gameObject.activeSelf);
-		Run("wait 3.7");
+		Run("wait 4.8");
 		Assert.All(arrows, a => Assert.InRange(Flat(a.position, aim.point), 0, 5));
+		Assert.All(arrows, a => Assert.InRange(a.position.y, -0.5f, 0.5f));
 		Assert.InRange(Flat(arrows.Aggregate(Vector3.zero, (sum, a) => sum + a.position) / 12, aim.point), 0, 2);
 	}
 

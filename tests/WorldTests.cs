@@ -71,9 +71,14 @@ public class WorldTests : Play
 	{
 		StartPlaying();
 		Transform camera = Camera.main.transform, follow = Mage.transform.Find("Follow");
-		Run("axis Horizontal 1", "wait 0.3", "axis Horizontal 0");
+		var look = camera.rotation;
+		// Aimed right of the hero, it turns to face right and stops; the camera does not turn.
+		Run("mouse 700 300", "axis Horizontal 1", "wait 0.3", "axis Horizontal 0", "wait 1");
+		var facing = Mage.transform.forward;
+		Run("wait 1");
 		Assert.True(follow.position.x > 1);
-		Assert.Equal((follow.position, follow.rotation), (camera.position, camera.rotation));
+		Assert.True(facing.x > 0.99f && Mage.transform.forward.x > 0.99f);
+		Assert.Equal((follow.position, look), (camera.position, camera.rotation));
 		Run("key Escape");
 		var held = camera.position;
 		Mage.transform.position += Vector3.right * 5;
