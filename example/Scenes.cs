@@ -118,10 +118,7 @@ public static class Scenes
 		};
 
 		var enemy = Prefab("Enemy", EnemyLayer, "Enemy");
-		Box(enemy, new Vector3(1, 1.8f, 1));
-		var enemyAgent = enemy.AddComponent<NavMeshAgent>();
-		enemyAgent.speed = 3;
-		enemyAgent.baseOffset = 1;
+		Walker(enemy, 3);
 		var looks = Make("Looks", Vector3.zero, enemy.transform);
 		foreach (var name in new[] { "Goblin", "Orc", "Troll" })
 			Make(name, Vector3.zero, looks.transform);
@@ -184,10 +181,7 @@ public static class Scenes
 	static GameObject Hero(string name, Transform main, List<Weapon> weapons, GUISkin skin, Transform popup)
 	{
 		var hero = Make(name, Vector3.up, tag: "Player", layer: PlayerLayer);
-		Box(hero, new Vector3(1, 1.8f, 1));
-		var agent = hero.AddComponent<NavMeshAgent>();
-		agent.speed = 5;
-		agent.baseOffset = 1;
+		Walker(hero, 5);
 		hero.AddComponent<Health>().PopupPrefab = popup;
 		hero.AddComponent<Mana>();
 		var movement = hero.AddComponent<CharacterMovement>();
@@ -233,6 +227,15 @@ public static class Scenes
 		var box = go.AddComponent<Collider>();
 		box.size = size;
 		box.isTrigger = trigger;
+	}
+
+	/// <summary>A body 1.8 high whose agent keeps its centre 1 above the ground.</summary>
+	static void Walker(GameObject go, float speed)
+	{
+		Box(go, new Vector3(1, 1.8f, 1));
+		var agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = speed;
+		agent.baseOffset = 1;
 	}
 
 	static Attack Shot(string name, int layer, float damage, float speed, float lifeTime, params Buff[] buffs)
