@@ -251,10 +251,12 @@ namespace UnityEngine
 			{
 				if (isEnabled == value) return;
 				isEnabled = value;
+				if (!value) Disabled();
 				if (this is MonoBehaviour mb && mb.awoken && Player.suppress == 0 && gameObject.activeInHierarchy)
 					Player.Call(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
+		internal virtual void Disabled() { }
 	}
 
 	public class MonoBehaviour : Behaviour

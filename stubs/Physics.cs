@@ -200,6 +200,8 @@ namespace UnityEngine
 		public void Stop(bool stopUpdates = false) => stopped = true;
 		public void Resume() => stopped = false;
 		public void Move(Vector3 offset) => transform.position += new Vector3(offset.x, 0, offset.z);
+		// Like the engine's agent, one that is turned off and on again starts at rest.
+		internal override void Disabled() => push = Vector3.zero;
 
 		internal void Step(float dt)
 		{

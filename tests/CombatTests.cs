@@ -257,6 +257,8 @@ public class CombatTests : Play
 		Wave1();
 		Hero.transform.position = At(25, 25);
 		Run("frames 1");
+		// A knockback is still pushing the hero when it dies.
+		Hero.GetComponent<NavMeshAgent>().velocity = new Vector3(5, 0, 5);
 		Life(Hero).Damage(1000);
 		Life(Hero).Damage(1000);
 		var s = Screen();
@@ -275,6 +277,7 @@ public class CombatTests : Play
 		Mana.SetMana(50);
 		Run("wait 0.5");
 		Assert.InRange(Mana.GetMana(), 55.5f, 56.5f);
+		Assert.Equal(At(30, 30), Hero.transform.position);
 	}
 
 	[Fact]
