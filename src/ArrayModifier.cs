@@ -60,6 +60,7 @@ public class ArrayModifier : MonoBehaviour
 
 	public virtual void Connect(Vector3 p1, Vector3 p2)
 	{
+		bool isLast = p2 == Points[Points.Length - 1].position;
 		if (FollowTerrain)
 		{
 			RaycastHit raycastHit = default(RaycastHit);
@@ -92,7 +93,7 @@ public class ArrayModifier : MonoBehaviour
 			}
 		}
 		// The closing end piece is added only when p2 is the last point.
-		if (StartEnd != null && p2 == Points[Points.Length - 1].position)
+		if (StartEnd != null && isLast)
 		{
 			Create(p1, p2, StartEnd, i, stepLength);
 		}

@@ -65,7 +65,7 @@ public class ArrowStorm : MonoBehaviour
     /// </summary>
     public virtual Vector3 BallisticVel(Vector3 target, float angle)
     {
-        var dir = target - transform.position; // get target direction
+        var dir = target - ((!player ? transform : player).position + Vector3.up); // get target direction from where the arrows launch
         var h = dir.y; // get height difference
         dir.y = 0; // retain only the horizontal direction
         var dist = dir.magnitude; // get horizontal distance

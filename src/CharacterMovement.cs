@@ -157,8 +157,8 @@ public class CharacterMovement : MonoBehaviour
 				ranVel = transform.position + new Vector3(UnityEngine.Random.Range(-20f, 20f), 0, UnityEngine.Random.Range(-20f, 20f));
 				ranVel.y = cameraTrans.position.y;
 			}
-			// Move the camera towards the most rec. ranVel.
-			cameraTrans.position = Vector3.Lerp(cameraTrans.position, ranVel, TimeManager.GetRealDeltaTime() / ranTime);
+			// Move the camera towards the most rec. ranVel, arriving when ranTime comes.
+			cameraTrans.position = Vector3.Lerp(cameraTrans.position, ranVel, TimeManager.GetRealDeltaTime() / (ranTime - Time.realtimeSinceStartup));
 			yield return null;
 
 			// Desaturate the image.

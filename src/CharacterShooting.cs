@@ -79,7 +79,7 @@ public class CharacterShooting : MonoBehaviour
 				// last keeps the aim direction, so aiming holds when the ray misses or the stick
 				// is released.
 				last = v3 - transform.position;
-			}
+			} else v3 = transform.position + last;
 		} else {
 			//allow controller to act when a palyer is using controller inputs
 			if (v1 != Vector3.zero) last = v1;

@@ -168,12 +168,16 @@ public class Enemy : MonoBehaviour
 		}
 
 		// Fades toward the tint at five times delta per second; once settled on the original
-		// colour, it swaps back to the shared material.
-		if(myRenderer.material.color != color)
+		// colour, it swaps back to the shared material and destroys its own copy. Only the fade
+		// reads material, which copies the shared one.
+		if(myRenderer.sharedMaterial.color != color)
 			myRenderer.material.color = Color.Lerp(myRenderer.material.color, color, TimeManager.GetDeltaTime()*5);
 
-		else if(myRenderer.material.color == originalMaterial.color)
+		else if(myRenderer.sharedMaterial != originalMaterial && myRenderer.sharedMaterial.color == originalMaterial.color)
+		{
+			Destroy(myRenderer.sharedMaterial);
 			myRenderer.sharedMaterial	=	originalMaterial;
+		}
 	}
 
 	public virtual IEnumerator Shoot()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Security.Cryptography;
 using Boo.Lang;
 using UnityScript;
 using UnityScript.Lang;
@@ -36,10 +37,16 @@ public class Login : MonoBehaviour
         				errorMessage = "User doesn\'t exist.";
         				return;
         			}
-        			if (user.password != password)
+        			if (!user.CheckPassword(password))
         			{
         				errorMessage = "Wrong password.";
         				return;
+        			}
+        			// An account saved before passwords were hashed gets its hash now.
+        			if (String.IsNullOrEmpty(user.salt))
+        			{
+        				user.SetPassword(password);
+        				Prefs.Save<User>("user-" + username, user);
         			}
         			errorMessage = String.Empty;
         			currentUser = user;
@@ -80,7 +87,7 @@ public class Login : MonoBehaviour
         			}
         			user = new User();
         			user.username = username;
-        			user.password = password;
+        			user.SetPassword(password);
         			Prefs.Save<User>("user-" + username, user);
         			errorMessage = String.Empty;
         			currentUser = user;
@@ -95,10 +102,33 @@ public class Login : MonoBehaviour
 	public class User
 	{
 	   public string username;
+	   // A salted PBKDF2 hash of the password, never the password itself.
 	   public string password;
+	   public string salt;
 
 		public User ()
 		{
+		}
+
+		public virtual void SetPassword(string value)
+		{
+			byte[] bytes = new byte[16];
+			RandomNumberGenerator.Fill(bytes);
+			salt = Convert.ToBase64String(bytes);
+			password = Hash(value);
+		}
+
+		/// <summary>
+		/// An account saved before passwords were hashed has no salt and holds the password itself.
+		/// </summary>
+		public virtual bool CheckPassword(string value)
+		{
+			return String.IsNullOrEmpty(salt) ? password == value : password == Hash(value);
+		}
+
+		private string Hash(string value)
+		{
+			return Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(value, Convert.FromBase64String(salt), 600000, HashAlgorithmName.SHA256, 32));
 		}
 	}
 }

@@ -81,7 +81,8 @@ public class MainMenu : MonoBehaviour {
 		QualitySettings.shadowDistance = currentSettings.shadowDistance;
 		QualitySettings.particleRaycastBudget = currentSettings.particleRaycastBudget;
 		// currentResolution indexes Screen.resolutions; an index saved on a display with more
-		// modes than the current one would be out of range here.
+		// modes than the current one falls back to the first mode.
+		if (currentSettings.currentResolution >= Screen.resolutions.Length) currentSettings.currentResolution = 0;
 		if (Screen.resolutions.Length > 0) Screen.SetResolution(Screen.resolutions[currentSettings.currentResolution].width, Screen.resolutions[currentSettings.currentResolution].height, currentSettings.isFullscreen == 1);
 	}
 	public virtual void OnGUI() {

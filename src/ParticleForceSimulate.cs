@@ -16,10 +16,10 @@ public class ParticleForceSimulate : MonoBehaviour
 		myParticle = GetComponent<ParticleSystem>();
 		while (true)
 		{
-			// The system is stepped manually by real time so particles keep moving while the time
-			// scale is near zero.
-			myParticle.Simulate(TimeManager.GetRealDeltaTime());
-			yield return new WaitForSeconds(TimeManager.GetRealDeltaTime());
+			// The system is stepped manually by real time, once a frame and without restarting, so
+			// particles keep moving while the time scale is near zero.
+			myParticle.Simulate(TimeManager.GetRealDeltaTime(), true, false);
+			yield return null;
 		}
 	}
 }

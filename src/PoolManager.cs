@@ -155,9 +155,9 @@ public partial class PoolManager : MonoBehaviour
 
 	// This is called from start, so we go through the items entered in the Inspector and call CreatePool() for each of them.
 	public static void CreateAllPools() {
-		// Replaces the dictionary, so any objects pooled earlier are forgotten, though they stay
-		// parented under the manager.
-		var p_dict = PoolManager.GetInstance().pool = new Dictionary<string, List<Transform>>();
+		// Keeps a dictionary made by an earlier call, so objects pooled before stay in it and a
+		// second call only tops the pools up.
+		var p_dict = PoolManager.GetInstance().pool ?? (_Instance.pool = new Dictionary<string, List<Transform>>());
 	
 		// If the array is null, then there are no prefabs to create.
 		// First cycle through each prefab to go through and begin creating their pools.
@@ -197,7 +197,7 @@ public partial class PoolManager : MonoBehaviour
 
 	/// <summary>
 	/// Lazily finds or builds the singleton. Start is called by hand so the pool dictionary exists
-	/// before the caller uses it; Unity will call Start again later, which rebuilds the dictionary.
+	/// before the caller uses it; Unity will call Start again later, which keeps the dictionary.
 	/// </summary>
 	public static PoolManager GetInstance() {
 		// Finds the PoolManager in the scene, or creates one if none exists.

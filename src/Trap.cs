@@ -41,7 +41,10 @@ public class Trap : MonoBehaviour
     {
         foreach (var ua in c.contacts)
             if (ua.otherCollider.GetComponent(typeof(NavMeshAgent)))
+            {
                 Suicide();
+                break;
+            }
     }
 
     public virtual void Suicide()

@@ -178,7 +178,7 @@ public class Upgrade : MonoBehaviour
 							if (rect.Contains(Event.current.mousePosition))
 							{
 								SetColor(1f, 1f, 1f, -0.5f);
-								float text = (i >= node.Amounts.Length)  ?  node.Amounts[node.Amounts.Length - 1] + (node.Amounts[node.Amounts.Length - 1] - node.Amounts[node.Amounts.Length - 2]) * (i - node.Amounts.Length + 1)  :  node.Amounts[i];
+								float text = (i >= node.Amounts.Length)  ?  node.Amounts[node.Amounts.Length - 1] + (node.Amounts[node.Amounts.Length - 1] - node.Amounts[Mathf.Max(node.Amounts.Length - 2, 0)]) * (i - node.Amounts.Length + 1)  :  node.Amounts[i];
 								GUI.Label(new Rect(0, Screen.height - 60, Screen.width, 60), cost + " NC\n" + ((node.Amounts.Length <= 1)  ?  (String.Format( "Gives {0} {1}.", gameObject.name, node.Field.ToLower() ))  :  (String.Format( "Upgrades {0}\'s {1} to {2}.", gameObject.name, node.Field.ToLower(), text ))));
 							}
 							SetColor(!(!available || node.CurrentAmount + 2 <= i || available && node.CurrentAmount + 1 == i && cost > GameManager._GlobalSave.Money) ? Color.white : Color.grey);

@@ -135,7 +135,7 @@ public class WeaponSelection : MonoBehaviour
 					// Rotations around the pivot are undone right after drawing so later GUI calls
 					// are not rotated.
 					GUIUtility.RotateAroundPivot(Mathf.Round(i * slotAngle), center);
-					GUI.DrawTexture(new Rect(center.x - Background3.width / 2 * scale.x, center.y - Background3.height / 2 * scale.x, Background2.width * scale.x, Background2.height * scale.x), Background3);
+					GUI.DrawTexture(new Rect(center.x - Background3.width / 2 * scale.x, center.y - Background3.height / 2 * scale.x, Background3.width * scale.x, Background3.height * scale.x), Background3);
 					GUIUtility.RotateAroundPivot(Mathf.Round(-i * slotAngle), center);
 					float iconAlpha = alphas[i];
 					GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, iconAlpha);
@@ -194,7 +194,10 @@ public class WeaponSelection : MonoBehaviour
 			{
 				isSelecting = false;
 				characterShooting.CanShoot = true;
-				Time.timeScale = 1;
+				if (Time.timeScale == 0.05f)
+				{
+					TimeManager.SetTimeScale(1);
+				}
 				GameManager.isFreezed = false;
 			}
 		}

@@ -49,12 +49,12 @@ namespace UnityEngine
 	{
 		public float startLifetime = 1;
 		public bool enableEmission = true;
-		/// <summary>Seconds simulated since the last Play or Clear.</summary>
+		/// <summary>Seconds simulated since the last Play, Clear or restarting Simulate.</summary>
 		[NonSerialized] public float time;
 		[NonSerialized] public bool isPlaying;
 		public void Play() { isPlaying = true; time = 0; }
 		public void Clear() => time = 0;
-		public void Simulate(float t) => time += t;
+		public void Simulate(float t, bool withChildren = true, bool restart = true) => time = restart ? t : time + t;
 	}
 
 	public class AnimationState

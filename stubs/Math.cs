@@ -215,6 +215,7 @@ namespace UnityEngine
 		public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float LerpAngle(float a, float b, float t)
