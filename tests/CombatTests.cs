@@ -122,7 +122,9 @@ public class CombatTests : Play
 		slow.Debuff("speed,2,0.5");
 		fire.Debuff("fire,10,1");
 		Assert.Equal(1.5f, slow.GetComponent<NavMeshAgent>().speed);
+		Material skin = slow.myRenderer.sharedMaterial;
 		Run("wait 0.4");
+		Material tinted = slow.myRenderer.sharedMaterial;
 		Color blue = slow.myRenderer.material.color, red = fire.myRenderer.material.color;
 		Assert.True(blue.b > 0.9f && blue.r < 0.5f && red.r > 0.9f && red.b < 0.5f);
 		Assert.InRange(Life(fire.gameObject).CurrentHealth, 45, 58);
@@ -133,6 +135,13 @@ public class CombatTests : Play
 		float burnt = Life(fire.gameObject).CurrentHealth;
 		Run("wait 0.3");
 		Assert.Equal(burnt, Life(fire.gameObject).CurrentHealth);
+		// Settled on the skin again: the tinted copy is destroyed and no copy is made each frame,
+		// so an object made ten frames later is the next one made.
+		Run("wait 2");
+		Assert.True(skin == slow.myRenderer.sharedMaterial && !tinted);
+		int next = new Material().GetHashCode();
+		Run("frames 10");
+		Assert.Equal(next + 1, new Material().GetHashCode());
 	}
 
 	[Fact]
@@ -259,6 +268,8 @@ public class CombatTests : Play
 		Run("frames 1");
 		// A knockback is still pushing the hero when it dies.
 		Hero.GetComponent<NavMeshAgent>().velocity = new Vector3(5, 0, 5);
+		Vector3 fell = Hero.transform.position;
+		Random.seed = 3;
 		Life(Hero).Damage(1000);
 		Life(Hero).Damage(1000);
 		var s = Screen();
@@ -266,7 +277,16 @@ public class CombatTests : Play
 		Assert.Contains("saturation -0.5", s);
 		Assert.InRange(Camera.main.transform.position.y, 7, 9);
 		Assert.Equal(1, GameManager._GlobalSave.Deaths);
-		Run("wait 5.2");
+		// The camera reaches the shake's first target, drawn after the damage's and the camera's
+		// own draws, within its one to two seconds.
+		Random.seed = 3;
+		for (int i = 0; i < 5; i++) Random.Range(0f, 1f);
+		Vector3 target = fell + new Vector3(Random.Range(-20f, 20f), 0, Random.Range(-20f, 20f));
+		float closest = float.MaxValue;
+		for (int i = 0; i < 130; i++, Run("frames 1"))
+			closest = System.Math.Min(closest, new Vector2(Camera.main.transform.position.x - target.x, Camera.main.transform.position.z - target.z).magnitude);
+		Assert.InRange(closest, 0, 0.5f);
+		Run("wait 3");
 		Assert.Equal(1, GameManager._GlobalSave.Deaths);
 		Assert.Empty(Tagged("Enemy"));
 		Assert.Equal((-1, 0), (WaveManager._EnemyCount, GameManager.CurrentWave));
@@ -312,6 +332,10 @@ public class CombatTests : Play
 		Run("key Fire2");
 		Assert.InRange(Mana.GetMana(), 85, 86);
 		Assert.Equal(1, Count("Fireball(Clone)"));
+		// The mouse past the ground's edge, where its ray hits nothing: the aim holds.
+		Hero.transform.position = At(45, 0);
+		Run("wait 1", "mouse 799 300", "wait 1");
+		Assert.True(Hero.transform.forward.x > 0.95f);
 	}
 
 	[Fact]

@@ -36,6 +36,8 @@ public class MenuTests : Play
 	public void CreditsShowBothScreensInTurnThenLoadTheGame()
 	{
 		Player.Load(0);
+		// Time nearly stopped: the credits and their sparks run on real time.
+		Time.timeScale = 0.0001f;
 		var sparks = GameObject.Find("Sparks").GetComponent<ParticleSystem>();
 		Run("frames 5");
 		float from = sparks.time, stepped = 0;
@@ -59,6 +61,7 @@ public class MenuTests : Play
 		Player.Load(1);
 		Register("bob");
 		Assert.Contains("Hi bob!", Screen());
+		Assert.NotEqual("pw", Prefs.Load<Login.User>("user-bob", null).password);
 		// Logout, then Login with the fields still filled in.
 		Run("click 50 45", "click 50 75");
 		Assert.Contains("Hi bob!", Screen());
@@ -108,6 +111,8 @@ public class MenuTests : Play
 		Assert.Contains("Press Enter to start Wave 3", s);
 		Assert.Contains("300 NC", s);
 		Assert.True(Game.Archer.activeSelf && !Game.Mage.activeSelf);
+		// Its account was saved with the password itself, which the login replaced with a hash.
+		Assert.NotEqual("pw", Prefs.Load<Login.User>("user-ann", null).password);
 		var at = Game.Archer.transform.position;
 		// Back at the respawn point nearest to where it was saved.
 		Assert.Equal((30f, 30f), (at.x, at.z));
@@ -192,6 +197,12 @@ public class MenuTests : Play
 		NewRun();
 		Assert.Equal(1280, UnityEngine.Screen.width);
 		UnityEngine.Screen.SetResolution(800, 600, false);
+		// Saved on a display with more modes: this one's first mode.
+		Prefs.Save("Settings", new MainMenu.setting { currentResolution = 5 });
+		NewRun();
+		LogIn("bob");
+		Run("click 50 75", "frames 2", "click 200 345", "click 200 345");
+		Assert.Contains("800x600", Screen());
 	}
 
 	[Fact]

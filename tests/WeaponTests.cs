@@ -94,6 +94,11 @@ public class WeaponTests : Play
 		Save.Money = 500;
 		Run("click 315 325");
 		Assert.Equal((0f, 0), (Save.Money, damage.CurrentAmount));
+		// All bought, with one damage amount: the button past the last still shows its price.
+		damage.Amounts = new[] { 20f };
+		W(0).Ug.Upgrades.UpgradeB.CurrentAmount = 2;
+		Run("wait 0.5", "mouse 480 325");
+		Assert.Contains("1500 NC\nGives Fireball damage.", Screen());
 		// FrostBolt, locked: 800 to unlock.
 		Save.Money = 799;
 		Run("key RightArrow", "mouse 400 300");
@@ -208,7 +213,8 @@ public class WeaponTests : Play
 		Run("mouse 799 0");
 		Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var aim, 100);
 		Random.seed = 7;
-		var storm = Spawn(W(2).Prefab, 0, 0);
+		// The spawner stands away from the player, whom the arrows launch from.
+		var storm = Spawn(W(2).Prefab, 8, -8);
 		Run("frames 12");
 		var arrows = Live(shots, "FallingArrow");
 		Assert.Equal(12, arrows.Count);
@@ -254,11 +260,15 @@ public class WeaponTests : Play
 		var shots = Catch();
 		var trap = Spawn(W(5).Prefab, 0, 3);
 		Assert.Equal((80f, 1.5f), (Mana.GetMaxMana(), trap.localScale.x));
-		Spawn(Enemy, 0, 4);
+		var enemy = Spawn(Enemy, 0, 4);
 		Run("frames 2");
 		Assert.False(trap.gameObject.activeSelf);
 		Assert.Equal(100, Mana.GetMaxMana());
 		Assert.Equal(new Vector3(0, 1, 3), Assert.Single(Live(shots, "Blast")).position);
+		// An agent touching at two points sets a trap off once.
+		var touch = new ContactPoint { otherCollider = enemy.collider };
+		Spawn(W(5).Prefab, 10, 3).GetComponent<Trap>().OnCollisionEnter(new Collision { contacts = new[] { touch, touch } });
+		Assert.Equal(2, Live(shots, "Blast").Count);
 	}
 
 	[Fact]
