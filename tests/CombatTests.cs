@@ -284,7 +284,7 @@ public class CombatTests : Play
 		Vector3 target = fell + new Vector3(Random.Range(-20f, 20f), 0, Random.Range(-20f, 20f));
 		float closest = float.MaxValue;
 		for (int i = 0; i < 130; i++, Run("frames 1"))
-			closest = System.Math.Min(closest, new Vector2(Camera.main.transform.position.x - target.x, Camera.main.transform.position.z - target.z).magnitude);
+			closest = System.Math.Min(closest, Flat(Camera.main.transform.position, target));
 		Assert.InRange(closest, 0, 0.5f);
 		Run("wait 3");
 		Assert.Equal(1, GameManager._GlobalSave.Deaths);

@@ -33,6 +33,9 @@ public abstract class Play
 			Player.Command(command);
 	}
 
+	/// <summary>The distance between two points seen from above.</summary>
+	protected static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
+
 	/// <summary>What the next frame draws, as the `screen` command prints it.</summary>
 	protected string Screen()
 	{

@@ -19,8 +19,6 @@ public class WeaponTests : Play
 
 	static List<Transform> Live(Transform shots, string name) => shots.Cast<Transform>().Where(t => t.name == name + "(Clone)" && t.gameObject.activeSelf).ToList();
 
-	static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
-
 	/// <summary>Off the PlayerSpawn and back on between waves.</summary>
 	static void OpenUpgrades() => Run("axis Horizontal 1", "wait 1", "axis Horizontal -1", "wait 1", "axis Horizontal 0");
 
