@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using UnityScript.Lang;
 using UnityEngine;
 
 [Serializable]
@@ -24,15 +22,11 @@ public class ArrayModifier : MonoBehaviour
 
 	public virtual void CreateArray()
 	{
-		object child;
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(transform);
-		while (enumerator.MoveNext())
+		foreach (Transform child in transform)
 		{
-			child = enumerator.Current;
-			if (((child as Transform).gameObject.name == "arrayParent"))
+			if (child.gameObject.name == "arrayParent")
 			{
-				UnityEngine.Object.DestroyImmediate((child as Transform).gameObject);
-				UnityRuntimeServices.Update(enumerator, child);
+				UnityEngine.Object.DestroyImmediate(child.gameObject);
 			}
 		}
 		arrayParent = new GameObject("arrayParent").transform;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 
 [Serializable]
@@ -26,7 +24,7 @@ public class ArrowStorm : MonoBehaviour
     {
         var p = GameObject.FindWithTag("Player");
         if (p) player = p.transform;
-        StartCoroutine_Auto(SpawnArrows());
+        StartCoroutine(SpawnArrows());
     }
 
     public virtual IEnumerator SpawnArrows()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 using System.Collections;
 
 [Serializable]
@@ -144,7 +143,7 @@ public class Attack : MonoBehaviour
 				while (i < length)
 				{
 					// Buffs are sent as "type,amount,time" text, for example "fire,5,5".
-					col.SendMessage("Debuff", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Buffs[i].Type, ","), Buffs[i].Amount.ToString()), ","), Buffs[i].Time.ToString()), SendMessageOptions.DontRequireReceiver);
+					col.SendMessage("Debuff", Buffs[i].Type + "," + Buffs[i].Amount.ToString() + "," + Buffs[i].Time.ToString(), SendMessageOptions.DontRequireReceiver);
 					i++;
 				}
 			}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 
 [Serializable]
@@ -26,7 +25,7 @@ public class FireShield : MonoBehaviour
     {
         var p = GameObject.FindWithTag(Tag);
         if (p) player = p.transform;
-        StartCoroutine_Auto(SpawnFireBalls());
+        StartCoroutine(SpawnFireBalls());
     }
 
     public virtual IEnumerator SpawnFireBalls()

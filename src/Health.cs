@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class Health : MonoBehaviour
@@ -57,6 +56,6 @@ public class Health : MonoBehaviour
 		ScreenPos.y = Mathf.Clamp(ScreenPos.y, (float)0.05, (float)0.9);
 		ScreenPos.z = 0;
 		Transform t = PoolManager.Spawn(PopupPrefab, ScreenPos, Quaternion.identity);
-		t.guiText.text = RuntimeServices.op_Addition(d <= 0 ? string.Empty : "+", d.ToString());
+		t.guiText.text = (d <= 0 ? string.Empty : "+") + d.ToString();
 	}
 }

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Security.Cryptography;
-using Boo.Lang;
-using UnityScript;
-using UnityScript.Lang;
 
 [Serializable]
 public class Login : MonoBehaviour

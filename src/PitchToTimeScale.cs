@@ -1,8 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang;
-using UnityScript;
-using UnityScript.Lang;
 
 [Serializable]
 public class PitchToTimeScale : MonoBehaviour

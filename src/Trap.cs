@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 
 [Serializable]
@@ -20,7 +18,7 @@ public class Trap : MonoBehaviour
         // Mana stays locked while enabled; OnDisable releases the same amount, so ManaUsage must
         // not change in between.
         Mana.LockMana(ManaUsage);
-        StartCoroutine_Auto(Lifetime());
+        StartCoroutine(Lifetime());
     }
 
     public virtual void OnDisable()

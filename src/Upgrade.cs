@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Reflection;
-using Boo.Lang;
-using UnityScript;
 using UnityScript.Lang;
 
 [Serializable]

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's remaining components and assets (namespace UnityEngine), the
-// Standard Assets image effect ColorCorrectionCurves, and the Boo.Lang and UnityScript runtime
-// helpers that the scripts call. Plain state only, nothing is drawn or played; see README.md.
+// Standard Assets image effect ColorCorrectionCurves, and the UnityScript number parsing that the
+// scripts call. Plain state only, nothing is drawn or played; see README.md.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -94,31 +94,11 @@ public class ColorCorrectionCurves : MonoBehaviour
 	public float saturation = 1;
 }
 
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		public static string op_Addition(string a, string b) => a + b;
-	}
-}
-
 namespace UnityScript.Lang
 {
 	public static class UnityBuiltins
 	{
 		public static int parseInt(string s) => int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : 0;
 		public static float parseFloat(string s) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : 0;
-	}
-
-	public static class UnityRuntimeServices
-	{
-		/// <summary>Enumerates a copy, so the caller may destroy items while it walks them.</summary>
-		public static IEnumerator GetEnumerator(object o)
-		{
-			var copy = new ArrayList();
-			foreach (var x in (IEnumerable)o) copy.Add(x);
-			return copy.GetEnumerator();
-		}
-		public static void Update(IEnumerator e, object value) { }
 	}
 }

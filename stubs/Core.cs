@@ -264,7 +264,6 @@ namespace UnityEngine
 		internal bool awoken, started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void StopAllCoroutines() => Player.StopCoroutines(gameObject, this);
 	}
 
