@@ -44,6 +44,4 @@ public class ExplodeMesh : MonoBehaviour {
 		Destroy(this.transform.parent.gameObject,10);
 		Destroy(this.gameObject);
 	}
-	public virtual void Main() {
-	}
 }

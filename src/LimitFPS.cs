@@ -27,6 +27,4 @@ public class LimitFPS : MonoBehaviour {
 	public virtual void OnGUI() {
 		GUI.Label(new Rect(0,0,100,30),"Max FPS: " + frameRate);
 	}
-	public virtual void Main() {
-	}
 }

@@ -20,9 +20,7 @@ public class Login : MonoBehaviour
 
 	public virtual void OnGUI ()
 	{
-		int currentState = state;
-        {
-            if (currentState == 0)
+            if (state == 0)
             {
         		username = GUI.TextField(new Rect(0, 0, 200, 30), username);
         		password = GUI.PasswordField(new Rect(0, 30, 200, 30), password, "*"[0]);
@@ -55,7 +53,7 @@ public class Login : MonoBehaviour
         		}
         		GUI.Label(new Rect(0, 90, 200, 30), errorMessage);
             }
-            else if (currentState == 1)
+            else if (state == 1)
             {
         		GUI.Label(new Rect(0, 0, 200, 30), "Hi " + currentUser.username + "!");
         		if (GUI.Button(new Rect(0, 30, 100, 30), "Logout"))
@@ -70,7 +68,7 @@ public class Login : MonoBehaviour
         			state = 0;
         		}
             }
-            else if (currentState == 2)
+            else if (state == 2)
             {
         		username = GUI.TextField(new Rect(0, 0, 200, 30), username);
         		password = GUI.PasswordField(new Rect(0, 30, 200, 30), password, "*"[0]);
@@ -92,7 +90,6 @@ public class Login : MonoBehaviour
         		}
         		GUI.Label(new Rect(0, 90, 200, 30), errorMessage);
             }
-        }
 	}	
 	
 	[Serializable]
@@ -102,10 +99,6 @@ public class Login : MonoBehaviour
 	   // A salted PBKDF2 hash of the password, never the password itself.
 	   public string password;
 	   public string salt;
-
-		public User ()
-		{
-		}
 
 		public virtual void SetPassword(string value)
 		{

@@ -94,12 +94,11 @@ public class MainMenu : MonoBehaviour {
 		mousePos = new Vector2(Input.mousePosition.x, height - Input.mousePosition.y);
 		center = new Vector2(width * 0.2F, height * 0.5F);
 		// Screen ids that have no branch here draw nothing.
-		var b = state;
-		if (b == 2)  DrawMainMenu();
-		else if (b == 21)  DrawOptionsMenu();
-		else if (b == 211)  DrawGameOptionsMenu();
-		else if (b == 212)  DrawGraphicsOptionsMenu();
-		else if (b == 214)  DrawControlsOptionsMenu();
+		if (state == 2)  DrawMainMenu();
+		else if (state == 21)  DrawOptionsMenu();
+		else if (state == 211)  DrawGameOptionsMenu();
+		else if (state == 212)  DrawGraphicsOptionsMenu();
+		else if (state == 214)  DrawControlsOptionsMenu();
 	}
 	public virtual void DrawMainMenu() {
 		if (TooltipButton(new Rect(center.x,center.y + 0,width * 0.8F,30),"RESUME","Get back into battle!")) {

@@ -23,8 +23,4 @@ public class PaddingTest : MonoBehaviour
 			guiText2.text += arr[i].Substring(arr[i].LastIndexOf(" ")).PadLeft(30) + "\n";
 		}
 	}
-
-	public virtual void Main() {
-	}
-
 }

@@ -7,10 +7,6 @@ public class ParticleForceSimulate : MonoBehaviour
 {
 	private ParticleSystem myParticle;
 
-	public ParticleForceSimulate()
-	{
-	}
-
 	public virtual IEnumerator Start()
 	{
 		myParticle = GetComponent<ParticleSystem>();

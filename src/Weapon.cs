@@ -11,8 +11,4 @@ public class Weapon
 	public Texture2D Icon;
 	public float ManaCost;
 	public Upgrade Ug;
-
-	public Weapon()
-	{
-	}
 }
