@@ -34,19 +34,18 @@ public class ArrayModifier : MonoBehaviour
 		arrayParent.localPosition = transform.position;
 		arrayParent.localScale = Vector3.one;
 		int index = 1;
-		int count = Points.Length;
-		while (index < count)
+		while (index < Points.Length)
 		{
 			Connect(Points[index - 1].position, Points[index].position);
 			index++;
 		}
-		if ((StartEnd != null))
+		if (StartEnd != null)
 		{
 			// Copies are activated in Create, so the hidden templates still produce visible
 			// pieces.
 			StartEnd.gameObject.SetActive(false);
 		}
-		if ((Middle != null))
+		if (Middle != null)
 		{
 			Middle.gameObject.SetActive(false);
 		}
@@ -95,8 +94,7 @@ public class ArrayModifier : MonoBehaviour
 
 	public virtual void Create(Vector3 p1, Vector3 p2, Transform t, float step, float stepDist)
 	{
-		Transform instance = null;
-		instance = UnityEngine.Object.Instantiate(t, p1, Quaternion.identity) as Transform;
+		Transform instance = UnityEngine.Object.Instantiate(t, p1, Quaternion.identity) as Transform;
 		instance.localPosition += (p2 - p1).normalized * (step * stepDist);
 		instance.parent = arrayParent;
 		// A step shorter than StepDistance shrinks the copy, for example 6.67 / 7 ≈ 0.95. Only

@@ -61,7 +61,7 @@ public class Attack : MonoBehaviour
 		{
 			// Speed is applied along the current facing each time the pooled object is enabled, so
 			// it must be rotated before it is spawned.
-			rigidbody.velocity = transform.forward * (float)Speed;
+			rigidbody.velocity = transform.forward * Speed;
 		}
 		if (NormalParticle)
 		{
@@ -72,7 +72,7 @@ public class Attack : MonoBehaviour
 		{
 			DeathParticle.Clear();
 		}
-		if (!(LifeTime < 0))
+		if (LifeTime >= 0)
 		{
 			StartCoroutine(Lifetime());
 		}
@@ -93,11 +93,10 @@ public class Attack : MonoBehaviour
 		while (true)
 		{
 			int i = 0;
-			var data = Physics.OverlapSphere(transform.position, transform.localScale.x / 2, Mask);
-			int length = (int)(data as Array).Length;
-			while (i < length)
+			var colliders = Physics.OverlapSphere(transform.position, transform.localScale.x / 2, Mask);
+			while (i < colliders.Length)
 			{
-				ProcessCollision(data[i]);
+				ProcessCollision(colliders[i]);
 				i++;
 			}
 			// A CollisionTimer of 0 checks again every frame.
@@ -115,32 +114,30 @@ public class Attack : MonoBehaviour
 		// Resets the velocity after each hit so bounces do not change the projectile's path.
 		if (HasFixedDirection && !rigidbody.isKinematic)
 		{
-			rigidbody.velocity = transform.forward * (float)Speed;
+			rigidbody.velocity = transform.forward * Speed;
 		}
 		Rigidbody r = col.attachedRigidbody;
 		var agent = col.GetComponent<NavMeshAgent>();
 		if (agent)
 		{
-			if (!(KnockBack <= 0))
+			if (KnockBack > 0)
 			{
-				agent.velocity = (col.transform.position - transform.position).normalized * (float)KnockBack;
+				agent.velocity = (col.transform.position - transform.position).normalized * KnockBack;
 			}
 			if (Damage != 0)
 			{
-				(agent.GetComponent<Health>() as Health).Damage(!UseOverlapSphere ? Damage : Damage * Time.deltaTime);
+				agent.GetComponent<Health>().Damage(!UseOverlapSphere ? Damage : Damage * Time.deltaTime);
 			}
 			// A KnockBack of -1 pulls instead of pushing, scaled by the inverse of the distance
 			// relative to the projectile's size.
 			if (KnockBack == -1)
 			{
-				var velocity = (transform.position - agent.transform.position).normalized * (1 / ((transform.position - agent.transform.position).magnitude / transform.localScale.x / 2));
-				agent.velocity = velocity;
+				agent.velocity = (transform.position - agent.transform.position).normalized * (1 / ((transform.position - agent.transform.position).magnitude / transform.localScale.x / 2));
 			}
-			if ((Buffs as Array).Length > 0)
+			if (Buffs.Length > 0)
 			{
 				int i = 0;
-				int length = (int)(Buffs as Array).Length;
-				while (i < length)
+				while (i < Buffs.Length)
 				{
 					// Buffs are sent as "type,amount,time" text, for example "fire,5,5".
 					col.SendMessage("Debuff", Buffs[i].Type + "," + Buffs[i].Amount.ToString() + "," + Buffs[i].Time.ToString(), SendMessageOptions.DontRequireReceiver);
@@ -150,20 +147,20 @@ public class Attack : MonoBehaviour
 		}
 		else if (r && !r.isKinematic)
 		{
-			if (!(KnockBack <= 0))
+			if (KnockBack > 0)
 			{
-				r.velocity = (col.transform.position - transform.position).normalized * (float)KnockBack;
+				r.velocity = (col.transform.position - transform.position).normalized * KnockBack;
 			}
 			if (KnockBack == -1)
 			{
 				// The distance is clamped to at least 0.1 so the inverse cannot blow up at the
 				// center; vertical velocity is kept.
-				var velocity2 = (transform.position - r.transform.position).normalized * (1 / (Mathf.Clamp((transform.position - r.transform.position).magnitude, 0.1f, transform.localScale.x) / transform.localScale.x / 2));
-				velocity2.y = r.velocity.y;
-				r.velocity = velocity2;
+				var velocity = (transform.position - r.transform.position).normalized * (1 / (Mathf.Clamp((transform.position - r.transform.position).magnitude, 0.1f, transform.localScale.x) / transform.localScale.x / 2));
+				velocity.y = r.velocity.y;
+				r.velocity = velocity;
 			}
 		}
-		if (!(DeathTimer <= 0))
+		if (DeathTimer > 0)
 		{
 			if (agent)
 			{
@@ -194,25 +191,25 @@ public class Attack : MonoBehaviour
 
 	public virtual void Suicide()
 	{
-		float value = 0;
+		float delay = 0;
 		if (NormalParticle)
 		{
 			NormalParticle.enableEmission = false;
-			value = NormalParticle.startLifetime;
+			delay = NormalParticle.startLifetime;
 		}
 		if (DeathParticle)
 		{
 			DeathParticle.Play();
-			if (!(DeathParticle.startLifetime <= value))
+			if (DeathParticle.startLifetime > delay)
 			{
-				value = DeathParticle.startLifetime;
+				delay = DeathParticle.startLifetime;
 			}
 		}
 		// The despawn delay is the longest of the two particle lifetimes and DeathTimer, so no
 		// effect is cut short.
-		if (!(DeathTimer <= value))
+		if (DeathTimer > delay)
 		{
-			value = DeathTimer;
+			delay = DeathTimer;
 		}
 		if (collider)
 		{
@@ -222,7 +219,7 @@ public class Attack : MonoBehaviour
 		{
 			rigidbody.isKinematic = true;
 		}
-		PoolManager.Despawn(transform, value);
+		PoolManager.Despawn(transform, delay);
 	}
 
 	public virtual void SpeedModifier(float i)

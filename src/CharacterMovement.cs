@@ -110,7 +110,7 @@ public class CharacterMovement : MonoBehaviour
 			// This replaces the colour entirely, so the alpha set just above has no effect on the
 			// health bar.
 			GUI.color = new Color(216 / 255f, 63 / 255f, 63 / 255f);
-			GUI.DrawTexture(new Rect((Screen.width / 2), Screen.height - 17, -HPBarWidth * (((float)healthScript.CurrentHealth) /((float)healthScript.MaxHealth)), 10), HealthBarTexture);
+			GUI.DrawTexture(new Rect((Screen.width / 2), Screen.height - 17, -HPBarWidth * (healthScript.CurrentHealth / healthScript.MaxHealth), 10), HealthBarTexture);
 
 			// Mana bar:
 			bool haveSecondaryWeapon = characterShooting.SecondaryProjectile.Prefab != null;
@@ -124,7 +124,7 @@ public class CharacterMovement : MonoBehaviour
 			// Mana bar length scales with the maximum mana, where a maximum of 100 fills half the
 			// screen.
 			HPBarWidth = HPBarWidth * Mana.GetMaxMana() / 100;
-			if (HPBarWidth > 0) GUI.DrawTexture(new Rect((Screen.width / 2), Screen.height - 17, HPBarWidth * ((float)Mana.GetMana()) / ((float)Mana.GetMaxMana()), 10), HealthBarTexture);
+			if (HPBarWidth > 0) GUI.DrawTexture(new Rect((Screen.width / 2), Screen.height - 17, HPBarWidth * Mana.GetMana() / Mana.GetMaxMana(), 10), HealthBarTexture);
 		}
 	}
 

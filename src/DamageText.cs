@@ -14,9 +14,9 @@ public class DamageText : MonoBehaviour
 
 	public DamageText()
 	{
-		color = new Color((float)0.8, (float)0.8, 0, 1);
-		scroll = (float)0.05;
-		duration = (float)1.5;
+		color = new Color(0.8f, 0.8f, 0, 1);
+		scroll = 0.05f;
+		duration = 1.5f;
 	}
 
 	public virtual void OnEnable()
@@ -28,11 +28,10 @@ public class DamageText : MonoBehaviour
 
 	public virtual void Update()
 	{
-		if (!(alpha <= 0))
+		if (alpha > 0)
 		{
-			float x = transform.position.y + scroll * Time.deltaTime;
 			Vector3 position = transform.position;
-			position.y = x;
+			position.y += scroll * Time.deltaTime;
 			transform.position = position;
 			// Alpha falls from 1 to 0 over duration seconds, after which the object is returned to
 			// the pool.

@@ -206,7 +206,7 @@ public class Enemy : MonoBehaviour
 			while(Animator.IsPlaying("Attack"))
 			{
 				float n	=	Mathf.LerpAngle(transform.localEulerAngles.y, targetAngle, TimeManager.GetDeltaTime()*5);
-				transform.localEulerAngles	=	transform.localEulerAngles	=	new Vector3(transform.localEulerAngles.x, n, transform.localEulerAngles.z);
+				transform.localEulerAngles	=	new Vector3(transform.localEulerAngles.x, n, transform.localEulerAngles.z);
 				// Pins the enemy to where the attack began, plus the offset in its local space, so
 				// the animation does not drift it.
 				transform.position	=	pos + transform.TransformDirection(Offset);

@@ -36,24 +36,24 @@ public class Health : MonoBehaviour
 		d += Mathf.Round(UnityEngine.Random.Range(-d / 10, d / 10));
 		CurrentHealth -= d;
 		DamageIndicator(d);
-		if (!(CurrentHealth > 0))
+		if (CurrentHealth <= 0)
 		{
 			gameObject.SendMessage("Death");
 		}
 		// The clamp comes after the Death message, so receivers still see the negative value;
 		// healing with a negative d cannot exceed MaxHealth.
-		CurrentHealth = Mathf.Clamp(CurrentHealth, 0, (float)MaxHealth);
+		CurrentHealth = Mathf.Clamp(CurrentHealth, 0, MaxHealth);
 	}
 
 	public virtual void DamageIndicator(float d)
 	{
 		// Negated so damage shows as a negative number and healing gets a "+", rounded to two
 		// decimals.
-		d = Mathf.Round(-d * 100) / (float)100;
+		d = Mathf.Round(-d * 100) / 100f;
 		var ScreenPos = Camera.main.WorldToViewportPoint(transform.position);
-		ScreenPos.x = Mathf.Clamp(ScreenPos.x, (float)0.05, (float)0.95);
+		ScreenPos.x = Mathf.Clamp(ScreenPos.x, 0.05f, 0.95f);
 		// Keeps the popup inside the viewport edges even when the target is off screen.
-		ScreenPos.y = Mathf.Clamp(ScreenPos.y, (float)0.05, (float)0.9);
+		ScreenPos.y = Mathf.Clamp(ScreenPos.y, 0.05f, 0.9f);
 		ScreenPos.z = 0;
 		Transform t = PoolManager.Spawn(PopupPrefab, ScreenPos, Quaternion.identity);
 		t.guiText.text = (d <= 0 ? string.Empty : "+") + d.ToString();

@@ -20,7 +20,7 @@ public class IncreaseSizeByTime : MonoBehaviour
 		// Pooled instances are reset to unit scale and upright each time they are enabled, because
 		// growth accumulates while active.
 		transform.localScale = Vector3.one;
-		transform.localEulerAngles = new Vector3(0, transform.localEulerAngles.y, (float)0);
+		transform.localEulerAngles = new Vector3(0, transform.localEulerAngles.y, 0);
 		StartCoroutine(Scale());
 	}
 
@@ -29,7 +29,7 @@ public class IncreaseSizeByTime : MonoBehaviour
 		while (true)
 		{
 			// Growth is linear and unbounded until the object is disabled.
-			transform.localScale = transform.localScale + Axis * (float)Speed * Time.deltaTime;
+			transform.localScale += Axis * Speed * Time.deltaTime;
 			yield return null;
 		}
 	}

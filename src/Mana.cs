@@ -55,15 +55,15 @@ public class Mana : MonoBehaviour
 
 	public static void LockMana(float i)
 	{
-		_Instance.LockedMana = _Instance.LockedMana + i;
+		_Instance.LockedMana += i;
 		// Locked mana lowers the cap; a negative i unlocks it again.
-		_Instance.MaxMana = _Instance.MaxMana - i;
+		_Instance.MaxMana -= i;
 	}
 
 	public static void SetMana(float i)
 	{
 		// The argument is a cost: positive values spend mana and negative values refill it,
 		// clamped to 0..MaxMana.
-		_Instance.CurrentMana = Mathf.Clamp(_Instance.CurrentMana - i, 0, (float)_Instance.MaxMana);
+		_Instance.CurrentMana = Mathf.Clamp(_Instance.CurrentMana - i, 0, _Instance.MaxMana);
 	}
 }

@@ -88,15 +88,13 @@ public class Upgrade : MonoBehaviour
 				{
 					Component component = GetComponent(node.Type);
 					int amount = node.CurrentAmount;
+					FieldInfo[] fields = component.GetType().GetFields();
+					for (int f = 0; f < fields.Length; f++)
 					{
-						FieldInfo[] fields = component.GetType().GetFields();
-						for (int f = 0; f < fields.Length; f++)
+						FieldInfo fieldInfo = fields[f];
+						if (fieldInfo.Name == node.Field && node.CurrentAmount >= 0)
 						{
-							FieldInfo fieldInfo = fields[f];
-							if (fieldInfo.Name == node.Field && node.CurrentAmount >= 0)
-							{
-								fieldInfo.SetValue(component, (amount >= node.Amounts.Length) ? node.Amounts[node.Amounts.Length - 1] + (node.Amounts[node.Amounts.Length - 1] - node.Amounts[node.Amounts.Length - 2]) * (amount - node.Amounts.Length + 1) : node.Amounts[amount]);
-							}
+							fieldInfo.SetValue(component, (amount >= node.Amounts.Length) ? node.Amounts[node.Amounts.Length - 1] + (node.Amounts[node.Amounts.Length - 1] - node.Amounts[node.Amounts.Length - 2]) * (amount - node.Amounts.Length + 1) : node.Amounts[amount]);
 						}
 					}
 				}
@@ -115,28 +113,25 @@ public class Upgrade : MonoBehaviour
 			alpha = Mathf.Lerp(alpha, desiredAlpha, TimeManager.GetRealDeltaTime());
 			GUI.depth = -10;
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), MenuBG, ScaleMode.StretchToFill);
-			float layerAlpha = alpha + (Mathf.Sin(Time.realtimeSinceStartup) / 5) - 0.2f;
 			Color c0 = GUI.color;
-            c0.a = layerAlpha;
+            c0.a = alpha + (Mathf.Sin(Time.realtimeSinceStartup) / 5) - 0.2f;
 			GUI.color = c0;
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), MenuLY, ScaleMode.StretchToFill);
-			float layerAlpha1 = alpha;
 			Color c1 = GUI.color;
-            c1.a = layerAlpha1;
+            c1.a = alpha;
 			GUI.color = c1;
-			centerOffset = Vector2.Lerp(centerOffset, desiredCenterOffset, TimeManager.GetRealDeltaTime() * (10));
-			Vector2 center = new Vector2(Screen.width, Screen.height) / (2) + centerOffset;
+			centerOffset = Vector2.Lerp(centerOffset, desiredCenterOffset, TimeManager.GetRealDeltaTime() * 10);
+			Vector2 center = new Vector2(Screen.width, Screen.height) / 2 + centerOffset;
 			if (!Upgrades.isUnlocked)
 			{
-				Boolean canUnlock = !(Upgrades.Cost > GameManager._GlobalSave.Money);
+				Boolean canUnlock = Upgrades.Cost <= GameManager._GlobalSave.Money;
 				Rect rect = new Rect(center.x - 30, center.y - 30, 60, 60);
 				SetColor(!canUnlock ? Color.grey : Color.white);
 				GUI.contentColor = canUnlock ? Color.white : new Color(36f / 255f, 111f / 255f, 139f / 255f);
 				if (canUnlock)
 				{
-					float layerAlpha2 = alpha + (Mathf.Sin(Time.realtimeSinceStartup * 10) / 5) - 0.2f;
 					Color c2 = GUI.color;
-                    c2.a = layerAlpha2;
+                    c2.a = alpha + (Mathf.Sin(Time.realtimeSinceStartup * 10) / 5) - 0.2f;
 					GUI.color = c2;
 				}
 				if (rect.Contains(Event.current.mousePosition))
@@ -145,9 +140,9 @@ public class Upgrade : MonoBehaviour
 					SetColor(1f, 1f, 1f, 0.5f);
 					GUI.Label(new Rect(0, Screen.height - 60, Screen.width, 60), Upgrades.Cost + " NC\n" + Upgrades.About);
 				}
-				if (GUI.Button(rect, Upgrades.Icon) && !(Upgrades.Cost > GameManager._GlobalSave.Money))
+				if (GUI.Button(rect, Upgrades.Icon) && Upgrades.Cost <= GameManager._GlobalSave.Money)
 				{
-					GameManager._GlobalSave.Money -= (float)Upgrades.Cost;
+					GameManager._GlobalSave.Money -= Upgrades.Cost;
 					Upgrades.isUnlocked = true;
 				}
 				SetColor(1f, 1f, 1f);
@@ -166,9 +161,9 @@ public class Upgrade : MonoBehaviour
 						bool available = (k == 2 || Upgrades.UpgradeA.CurrentAmount == Upgrades.UpgradeB.CurrentAmount) || (k == 0 && node.CurrentAmount >= 0) || Upgrades.UpgradeB.CurrentAmount == Upgrades.UpgradeB.Amounts.Length - 1 || (k == 1 && node.CurrentAmount >= 0) || Upgrades.UpgradeA.CurrentAmount == Upgrades.UpgradeA.Amounts.Length - 1;
 						SetColor(!available ? Color.grey : Color.white);
 						Texture2D texture = ((k == 0) ? TextureA : ((k == 1) ? TextureB : TextureC));
-						if ((bool)texture)
+						if (texture)
 						GUI.DrawTexture(new Rect(center.x - 25 - 43, center.y - 16 + 55 * k, 32, 32), texture, ScaleMode.ScaleToFit);
-						bool all = (bool)(k == 0 && Upgrades.UpgradeA.CurrentAmount + 1 >= Upgrades.UpgradeA.Amounts.Length && Upgrades.UpgradeB.CurrentAmount + 1 >= Upgrades.UpgradeB.Amounts.Length && Upgrades.UpgradeC.CurrentAmount + 1 >= Upgrades.UpgradeC.Amounts.Length);
+						bool all = k == 0 && Upgrades.UpgradeA.CurrentAmount + 1 >= Upgrades.UpgradeA.Amounts.Length && Upgrades.UpgradeB.CurrentAmount + 1 >= Upgrades.UpgradeB.Amounts.Length && Upgrades.UpgradeC.CurrentAmount + 1 >= Upgrades.UpgradeC.Amounts.Length;
 						for (int i = 0; i < ( (!all)  ?  node.Amounts.Length  :  node.CurrentAmount + 2); i++)
 						{
 							float cost = node.BaseCost + node.CostRaise * i;
@@ -176,19 +171,18 @@ public class Upgrade : MonoBehaviour
 							if (rect.Contains(Event.current.mousePosition))
 							{
 								SetColor(1f, 1f, 1f, -0.5f);
-								float text = (i >= node.Amounts.Length)  ?  node.Amounts[node.Amounts.Length - 1] + (node.Amounts[node.Amounts.Length - 1] - node.Amounts[Mathf.Max(node.Amounts.Length - 2, 0)]) * (i - node.Amounts.Length + 1)  :  node.Amounts[i];
-								GUI.Label(new Rect(0, Screen.height - 60, Screen.width, 60), cost + " NC\n" + ((node.Amounts.Length <= 1)  ?  (String.Format( "Gives {0} {1}.", gameObject.name, node.Field.ToLower() ))  :  (String.Format( "Upgrades {0}\'s {1} to {2}.", gameObject.name, node.Field.ToLower(), text ))));
+								float amount = (i >= node.Amounts.Length)  ?  node.Amounts[node.Amounts.Length - 1] + (node.Amounts[node.Amounts.Length - 1] - node.Amounts[Mathf.Max(node.Amounts.Length - 2, 0)]) * (i - node.Amounts.Length + 1)  :  node.Amounts[i];
+								GUI.Label(new Rect(0, Screen.height - 60, Screen.width, 60), cost + " NC\n" + ((node.Amounts.Length <= 1)  ?  (String.Format( "Gives {0} {1}.", gameObject.name, node.Field.ToLower() ))  :  (String.Format( "Upgrades {0}\'s {1} to {2}.", gameObject.name, node.Field.ToLower(), amount ))));
 							}
 							SetColor(!(!available || node.CurrentAmount + 2 <= i || available && node.CurrentAmount + 1 == i && cost > GameManager._GlobalSave.Money) ? Color.white : Color.grey);
 							GUI.contentColor = !(!available || node.CurrentAmount + 2 <= i || available && node.CurrentAmount + 1 == i && cost > GameManager._GlobalSave.Money) ? Color.white : new Color(36f / 255f, 111f / 255f, 139f / 255f);
-							if (available && node.CurrentAmount + 1 == i && !(cost > GameManager._GlobalSave.Money))
+							if (available && node.CurrentAmount + 1 == i && cost <= GameManager._GlobalSave.Money)
 							{
-								float layerAlpha3 = alpha + (Mathf.Sin(Time.realtimeSinceStartup * 10) / 5) - 0.2f;
 								Color c3 = GUI.color;
-                                c3.a = layerAlpha3;
+                                c3.a = alpha + (Mathf.Sin(Time.realtimeSinceStartup * 10) / 5) - 0.2f;
 								GUI.color = c3;
 							}
-							if (GUI.Button(rect, ToRoman(i + 1)) && !(cost > GameManager._GlobalSave.Money)) 
+							if (GUI.Button(rect, ToRoman(i + 1)) && cost <= GameManager._GlobalSave.Money) 
 							{
 								if (available && node.CurrentAmount + 1 >= i && i > node.CurrentAmount)
 								{

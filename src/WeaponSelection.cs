@@ -88,7 +88,7 @@ public class WeaponSelection : MonoBehaviour
 			alpha = 0;
 			// Resets every slot's fade so the wheel always opens with all icons starting from
 			// transparent.
-			alphas = new float[(alphas as Array).Length];
+			alphas = new float[alphas.Length];
 		}
 		if (isSelecting)
 		{
@@ -102,7 +102,7 @@ public class WeaponSelection : MonoBehaviour
 			mousePos = center - (Vector2)Input.mousePosition;
 			// The cursor must leave an inner dead zone of a third of Radius before any slot
 			// highlights or can be picked.
-			bool isOut = mousePos.magnitude > (float)Radius / 3;
+			bool isOut = mousePos.magnitude > Radius / 3;
 			GUI.depth = -5;
 			GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, alpha);
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), Background1);
@@ -112,7 +112,7 @@ public class WeaponSelection : MonoBehaviour
 			// constructor is only used before the first draw.
 			Radius = ((Background2.width - 150) * scale.x / 2);
 			float angle = Vector2.Angle(-Vector2.up, mousePos);
-			if (!(mousePos.x <= 0))
+			if (mousePos.x > 0)
 			{
 				// Folds the 0..180 result of Vector2.Angle into 0..360 so the angle can be divided
 				// into slots. With 8 slots, 200 degrees gives slotAngle 45 and slot 4.
@@ -127,24 +127,22 @@ public class WeaponSelection : MonoBehaviour
 				// secondary projectile unchanged.
 				if (Weapons[i].Ug.Upgrades.isUnlocked)
 				{
-					alphas[i] = Mathf.Lerp(alphas[i], (i == currentWeapon && isOut != false) ? 1 : 0.3f, TimeManager.GetRealDeltaTime() * 2);
+					alphas[i] = Mathf.Lerp(alphas[i], (i == currentWeapon && isOut) ? 1 : 0.3f, TimeManager.GetRealDeltaTime() * 2);
 					// Maps the 0.3..1 fade range onto 0..1 for the slot background: 0.3 gives 0
 					// and 1 gives 1.
-					float slotAlpha = (alphas[i] - (float)0.3) * 1.4285715f;
+					float slotAlpha = (alphas[i] - 0.3f) * 1.4285715f;
 					GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, slotAlpha);
 					// Rotations around the pivot are undone right after drawing so later GUI calls
 					// are not rotated.
 					GUIUtility.RotateAroundPivot(Mathf.Round(i * slotAngle), center);
 					GUI.DrawTexture(new Rect(center.x - Background3.width / 2 * scale.x, center.y - Background3.height / 2 * scale.x, Background3.width * scale.x, Background3.height * scale.x), Background3);
 					GUIUtility.RotateAroundPivot(Mathf.Round(-i * slotAngle), center);
-					float iconAlpha = alphas[i];
-					GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, iconAlpha);
+					GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, alphas[i]);
 					Texture2D icon = Weapons[i].Icon;
 					if (icon)
 					{
-						// Icons sit at the middle of their slot's arc; 0.017453292 converts
-						// degrees to radians.
-						GUI.DrawTexture(new Rect(center.x + Mathf.Sin((slotAngle * i + slotAngle / 2) * 0.017453292f) * (float)Radius - icon.width / 2 * scale.x, center.y - Mathf.Cos((slotAngle * i + slotAngle / 2) * 0.017453292f) * (float)Radius - icon.height / 2 * scale.x, icon.width * scale.x, icon.height * scale.x), icon);
+						// Icons sit at the middle of their slot's arc.
+						GUI.DrawTexture(new Rect(center.x + Mathf.Sin((slotAngle * i + slotAngle / 2) * Mathf.Deg2Rad) * Radius - icon.width / 2 * scale.x, center.y - Mathf.Cos((slotAngle * i + slotAngle / 2) * Mathf.Deg2Rad) * Radius - icon.height / 2 * scale.x, icon.width * scale.x, icon.height * scale.x), icon);
 					}
 					if (i == currentWeapon)
 					{
@@ -174,14 +172,13 @@ public class WeaponSelection : MonoBehaviour
 					}
 				}
 			}
-			float pointerAlpha = 1;
-			GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, pointerAlpha);
+			GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, 1);
 			GUI.depth = -10;
 			Vector2 pointerPos = new Vector2(center.x, center.y + mousePos.magnitude);
-			pointerPos.x = pointerPos.x - (float)Pointer.width / 2;
-			pointerPos.y = pointerPos.y - (float)Pointer.height / 2;
+			pointerPos.x -= (float)Pointer.width / 2;
+			pointerPos.y -= (float)Pointer.height / 2;
 			float pointerAngle = Vector2.Angle(Vector2.up, mousePos);
-			if (!(mousePos.x >= 0))
+			if (mousePos.x < 0)
 			{
 				pointerAngle = 360 - pointerAngle;
 			}
@@ -277,7 +274,7 @@ public class WeaponSelection : MonoBehaviour
 		{
 			// Gold value varies by plus or minus ten percent and is rounded; a value of 10 yields
 			// 9 to 11.
-			GameManager._GlobalSave.Money = GameManager._GlobalSave.Money + Mathf.Round(c.contacts[0].otherCollider.gameObject.GetComponent<Gold>().GetValue() * UnityEngine.Random.Range((float)0.9, (float)1.1));
+			GameManager._GlobalSave.Money += Mathf.Round(c.contacts[0].otherCollider.gameObject.GetComponent<Gold>().GetValue() * UnityEngine.Random.Range(0.9f, 1.1f));
 			PoolManager.Despawn(c.contacts[0].otherCollider.transform);
 		}
 	}
