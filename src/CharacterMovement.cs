@@ -139,9 +139,9 @@ public class CharacterMovement : MonoBehaviour
 		GameManager.isFreezed = true;
 		GameManager._GlobalSave.Deaths = GameManager._GlobalSave.Deaths + 1;
 
-		// I declare random time and velocity variables that I'll use to give the camera a shake effect when the character dies.
+		// I declare random time and position variables that I'll use to give the camera a shake effect when the character dies.
 		float ranTime = 0;
-		Vector3 ranVel = Vector3.zero;
+		Vector3 ranPos = Vector3.zero;
 		// Declare a variable to hold the camera's transform, and set this as the main camera.
 		Transform cameraTrans = Camera.main.transform;
 		// Move the camera to an angled position over the character.
@@ -151,14 +151,14 @@ public class CharacterMovement : MonoBehaviour
 		float t = 0;
 		// Whilst the time is still slowed down, but before the scene is reset...
 		while (t < 5) {
-			// When the realtime is greater than the ranTime, set a new ranTime and a new ranVel for the camera to move towards.
+			// When the realtime is greater than the ranTime, set a new ranTime and a new ranPos for the camera to move towards.
 			if (ranTime < Time.realtimeSinceStartup) {
 				ranTime = Time.realtimeSinceStartup + UnityEngine.Random.Range(1f, 2f);
-				ranVel = transform.position + new Vector3(UnityEngine.Random.Range(-20f, 20f), 0, UnityEngine.Random.Range(-20f, 20f));
-				ranVel.y = cameraTrans.position.y;
+				ranPos = transform.position + new Vector3(UnityEngine.Random.Range(-20f, 20f), 0, UnityEngine.Random.Range(-20f, 20f));
+				ranPos.y = cameraTrans.position.y;
 			}
-			// Move the camera towards the most rec. ranVel, arriving when ranTime comes.
-			cameraTrans.position = Vector3.Lerp(cameraTrans.position, ranVel, TimeManager.GetRealDeltaTime() / (ranTime - Time.realtimeSinceStartup));
+			// Move the camera towards the most rec. ranPos, arriving when ranTime comes.
+			cameraTrans.position = Vector3.Lerp(cameraTrans.position, ranPos, TimeManager.GetRealDeltaTime() / (ranTime - Time.realtimeSinceStartup));
 			yield return null;
 
 			// Desaturate the image.

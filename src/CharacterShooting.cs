@@ -29,13 +29,12 @@ public class CharacterShooting : MonoBehaviour
 	// Update is called once per frame
 	public virtual void Update() {
 
-		RaycastHit v;
-		v = default(RaycastHit);
+		RaycastHit hit = default(RaycastHit);
 
 		// Tilts the visible mesh to match the ground normal below, then reapplies the body's yaw
 		// around that tilted up axis.
-		if (Physics.Raycast(transform.position, -transform.up, out v, 5f)) {
-			VisualMesh.up = Vector3.Lerp(VisualMesh.up, v.normal, Time.deltaTime * 10f);
+		if (Physics.Raycast(transform.position, -transform.up, out hit, 5f)) {
+			VisualMesh.up = Vector3.Lerp(VisualMesh.up, hit.normal, Time.deltaTime * 10f);
 			VisualMesh.RotateAround(VisualMesh.position, VisualMesh.up, transform.localEulerAngles.y);
 		}
 
@@ -45,24 +44,24 @@ public class CharacterShooting : MonoBehaviour
 			return;
 		
 		// Getting input from joystick
-		Vector3 v1 = new Vector3(Input.GetAxisRaw("Gamepad Horizontal"), 0, -Input.GetAxisRaw("Gamepad Vertical"));
+		Vector3 stickInput = new Vector3(Input.GetAxisRaw("Gamepad Horizontal"), 0, -Input.GetAxisRaw("Gamepad Vertical"));
 		// Compare mouse position with last mouse position
-		float comparer = Input.GetAxisRaw("Mouse X") + Input.GetAxisRaw("Mouse Y");
+		float mouseMovement = Input.GetAxisRaw("Mouse X") + Input.GetAxisRaw("Mouse Y");
 
 		// Gamepad mode is chosen only when the mouse is still and a stick is pushed; any mouse
 		// movement switches back.
-		if (comparer == 0 && v1 != Vector3.zero) {
+		if (mouseMovement == 0 && stickInput != Vector3.zero) {
 			ShouldUseController = true;
 			Screen.showCursor = false;
-		} else if (comparer != 0) {
+		} else if (mouseMovement != 0) {
 			ShouldUseController = false;
 			Screen.showCursor = true;
 		}
 
 		// We declare a ray for this
-		Ray v2;
+		Ray ray;
 		// and a Vector3 to hold the end position of the ray
-		Vector3 v3 = default(Vector3);
+		Vector3 aimPoint = default(Vector3);
 
 
 		if (ShouldUseController == false) {
@@ -70,43 +69,43 @@ public class CharacterShooting : MonoBehaviour
 			// The function requires a Vector3 (x, y, z) and as such we use the same Vector3
 			// function to get the current position of the mouse (Input.mousePosition) so that
 			// we can generate a line from that position on screen to somewhere else.
-			v2 = Camera.main.ScreenPointToRay(Input.mousePosition);
+			ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			// We then cast the ray we just created to see if it finds anything (i.e. does it collide
 			// with any object that has a collider affixed?)
-			if (Physics.Raycast(v2, out v)) {
-				v3 = v.point;
-				v3.y = transform.position.y;
+			if (Physics.Raycast(ray, out hit)) {
+				aimPoint = hit.point;
+				aimPoint.y = transform.position.y;
 				// last keeps the aim direction, so aiming holds when the ray misses or the stick
 				// is released.
-				last = v3 - transform.position;
-			} else v3 = transform.position + last;
+				last = aimPoint - transform.position;
+			} else aimPoint = transform.position + last;
 		} else {
 			//allow controller to act when a palyer is using controller inputs
-			if (v1 != Vector3.zero) last = v1;
-			v3 = transform.position + last;
+			if (stickInput != Vector3.zero) last = stickInput;
+			aimPoint = transform.position + last;
 		}
 
 		// We will match our rotation to the rotation of the mouse pointer, so that the player can aim where they want to with the mouse
 		// Next, we store the target rotation as a rotation straight towards our mouse pointer.
-		targetRotation = Quaternion.LookRotation(v3 - transform.position);
+		targetRotation = Quaternion.LookRotation(aimPoint - transform.position);
 		// We then assign the Slerp function to the player's rotation, making them face towards the mouse pointer to full effect.
 		// The Slerp function appears similalar to the Lerp function, but it can accept rotations as well as positions. It requires that we
 		// specify where we're heading, where we're currently standing, and how far towards where we're heading to we should be.
 		transform.rotation = Quaternion.Slerp(transform.rotation, targetRotation, TurnSpeed * Time.deltaTime);
 		
-		Vector3 v4;
-		Quaternion v5 = default(Quaternion);
+		Vector3 shotTarget;
+		Quaternion shotRotation = default(Quaternion);
 
 		if (Input.GetButton("Fire1") || Input.GetButton("Fire2")) {
 
 			// Projectile direction always comes from the mouse ray, even in gamepad mode; with no
 			// hit it fires straight ahead.
-			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out v, 100f, Mask.value)) {
-				v4 = v.point;
-				v4.y = v4.y + 0.5f;
-			} else v4 = transform.position + transform.forward;
+			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 100f, Mask.value)) {
+				shotTarget = hit.point;
+				shotTarget.y += 0.5f;
+			} else shotTarget = transform.position + transform.forward;
 
-			v5 = Quaternion.LookRotation(v4 - transform.position);
+			shotRotation = Quaternion.LookRotation(shotTarget - transform.position);
 		}
 
 
@@ -114,7 +113,7 @@ public class CharacterShooting : MonoBehaviour
 		if (Input.GetButton("Fire1") && shootingTimer < Time.time) {
 			shootingTimer = Time.time + ShootingDelay;
 			// Main fire spawns one unit ahead of the character, the secondary at its centre.
-			PoolManager.Spawn(MainProjectile.Prefab, transform.position +  transform.forward, v5);
+			PoolManager.Spawn(MainProjectile.Prefab, transform.position +  transform.forward, shotRotation);
 		}
 
 		// We call SecondaryWeapon to see if our player even has a secondary weapon(prefab) to use, then if they have, we check for input.
@@ -122,7 +121,7 @@ public class CharacterShooting : MonoBehaviour
 		if (SecondaryProjectile != null && Input.GetButtonDown("Fire2") && Mana.GetMana() >= SecondaryProjectile.ManaCost) {
 			// The cost is passed to SetMana, which is relied on to deduct it.
 			Mana.SetMana(SecondaryProjectile.ManaCost);
-			PoolManager.Spawn(SecondaryProjectile.Prefab, transform.position, v5);
+			PoolManager.Spawn(SecondaryProjectile.Prefab, transform.position, shotRotation);
 		}
 
 	}

@@ -236,7 +236,7 @@ public class Enemy : MonoBehaviour
 	/// </summary>
 	public virtual void Debuff(string s)
 	{
-		string[] cut		=	s.Split(","[0]);
+		string[] cut		=	s.Split(',');
 
 		Buff	b;
 

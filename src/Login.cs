@@ -23,7 +23,7 @@ public class Login : MonoBehaviour
             if (state == 0)
             {
         		username = GUI.TextField(new Rect(0, 0, 200, 30), username);
-        		password = GUI.PasswordField(new Rect(0, 30, 200, 30), password, "*"[0]);
+        		password = GUI.PasswordField(new Rect(0, 30, 200, 30), password, '*');
         		if (GUI.Button(new Rect(0, 60, 100, 30), "Login"))
         		{
         			User user = Prefs.Load<User>("user-" + username, null);
@@ -71,7 +71,7 @@ public class Login : MonoBehaviour
             else if (state == 2)
             {
         		username = GUI.TextField(new Rect(0, 0, 200, 30), username);
-        		password = GUI.PasswordField(new Rect(0, 30, 200, 30), password, "*"[0]);
+        		password = GUI.PasswordField(new Rect(0, 30, 200, 30), password, '*');
         		if (GUI.Button(new Rect(0, 60, 200, 30), "Register"))
         		{
         			User user = Prefs.Load<User>("user-" + username, null);

@@ -217,12 +217,12 @@ public class MainMenu : MonoBehaviour {
 			Rect h = new Rect(center.x + width * 0.1F * 4 - 30 + 20,center.y + y,30,30);
 			if (GetEventKey(KeyCode.RightArrow) || ButtonColor(h,"►",Skin.GetStyle("Invisible"),!b?Skin.button.normal.textColor:Color.black)) if (b) return o[Array.IndexOf(o, c) + 1];
 		}
-		TextAnchor Order = Skin.button.alignment;
+		TextAnchor alignment = Skin.button.alignment;
 		// The button style's alignment is swapped just for the value label and then restored, so
 		// other buttons keep their own alignment.
 		Skin.button.alignment = TextAnchor.MiddleCenter;
 		LabelColor(new Rect(center.x + width * 0.1F * 3 + 10,center.y + y,width * 0.1F - 20,30),ss,GUI.skin.button,!b?Color.white:Color.black);
-		Skin.button.alignment = Order;
+		Skin.button.alignment = alignment;
 		return c;
 	}
 	/// <summary>
@@ -270,17 +270,17 @@ public class MainMenu : MonoBehaviour {
 	public virtual void DrawTooltip(Rect r) {GUI.Box(r,tooltip);}
 	public virtual void LabelColor(Rect r,string s,Color c) {LabelColor(r,s,GUI.skin.label, c);}
 	public virtual void LabelColor(Rect r,string s,GUIStyle g,Color c) {
-		Color g1 = GUI.color;
+		Color oldColor = GUI.color;
 		GUI.color = c;
 		GUI.Label(r,s,g);
-		GUI.color = g1;
+		GUI.color = oldColor;
 	}
 	public virtual bool ButtonColor(Rect r,string s,Color c) {return ButtonColor(r,s,GUI.skin.label, c);}
 	public virtual bool ButtonColor(Rect r,string s,GUIStyle g,Color c) {
-		Color g1 = GUI.color;
+		Color oldColor = GUI.color;
 		GUI.color = c;
 		bool b = GUI.Button(r,s,g);
-		GUI.color = g1;
+		GUI.color = oldColor;
 		return b;
 	}
 	public virtual Color ColorRGB(float r,float g,float b) {return new Color(r / 255,g / 255,b / 255);}

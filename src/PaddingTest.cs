@@ -15,7 +15,7 @@ public class PaddingTest : MonoBehaviour
 		guiText2.text = string.Empty;
 
 		// The last character is cut off, so input is expected to end with a newline.
-		var arr = input.Substring(0, input.Length-1).Split("\n"[0]);
+		var arr = input.Substring(0, input.Length-1).Split('\n');
 		for (int i = 0, n = arr.Length; i < n; ++i) {
 			// Each line splits at its last space: the name goes in the first column, the number,
 			// with its leading space, is right-aligned to 30 characters in the second.

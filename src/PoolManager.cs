@@ -77,18 +77,18 @@ public partial class PoolManager : MonoBehaviour
 	}
 
 	/* --Despawns the object after the given time. Use this for things such as particles that should always despawn after an exact time. */
-	public static void Despawn(Transform t, float d) {
-		PoolManager.GetInstance().StartCoroutine(_Instance.DespawnTimer(t, d));
+	public static void Despawn(Transform t, float delay) {
+		PoolManager.GetInstance().StartCoroutine(_Instance.DespawnTimer(t, delay));
 	}
 
 	/// <summary>
 	/// Polls every frame instead of waiting once, so an object that was destroyed or despawned
 	/// early is never despawned twice or re-added to the pool.
 	/// </summary>
-	public virtual IEnumerator DespawnTimer(Transform t, float d) {
-		var dt = Time.time+d;
+	public virtual IEnumerator DespawnTimer(Transform t, float delay) {
+		var endTime = Time.time+delay;
 
-		while (Time.time < dt) {
+		while (Time.time < endTime) {
 			// If the object for this script is gone OR no longer active, we promptly break this call as it is no longer available to return to the pool.
 			if (!t || !t.gameObject.activeSelf) {
 				yield break;
@@ -169,7 +169,7 @@ public partial class PoolManager : MonoBehaviour
 		}
 	}
 
-	public static void CreatePool(Transform t, int a) {
+	public static void CreatePool(Transform t, int amount) {
 		var name = PoolManager.GetPrefabName(t);
 
 		// If the dictionary doesn't already have the item being created, do so.
@@ -181,7 +181,7 @@ public partial class PoolManager : MonoBehaviour
 		var count = list.Count;
 		// Tops the pool up to the requested amount: a pool holding 3 asked for 5 gets 2 more, one
 		// holding 7 asked for 5 gets none.
-		for (; count < (a > list.Count ? a : list.Count); count++) {
+		for (; count < (amount > list.Count ? amount : list.Count); count++) {
 			Transform g = (Transform)Instantiate(t);
 			g.parent = _Instance.transform; // Parent it to the manager
 			g.gameObject.SetActive(false);

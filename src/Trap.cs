@@ -37,8 +37,8 @@ public class Trap : MonoBehaviour
     /// </summary>
     public virtual void OnCollisionEnter(Collision c)
     {
-        foreach (var ua in c.contacts)
-            if (ua.otherCollider.GetComponent(typeof(NavMeshAgent)))
+        foreach (var contact in c.contacts)
+            if (contact.otherCollider.GetComponent(typeof(NavMeshAgent)))
             {
                 Suicide();
                 break;

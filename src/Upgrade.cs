@@ -23,7 +23,7 @@ public class Upgrade : MonoBehaviour
 			index = i;
 			if (!String.IsNullOrEmpty(IndexToUpgrade()))
 			{
-				String[] data = IndexToUpgrade().Split(";"[0]);
+				String[] data = IndexToUpgrade().Split(';');
 				Upgrades.UpgradeA.CurrentAmount = UnityBuiltins.parseInt(data[0]);
 				Upgrades.UpgradeB.CurrentAmount = UnityBuiltins.parseInt(data[1]);
 				Upgrades.UpgradeC.CurrentAmount = UnityBuiltins.parseInt(data[2]);
