@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10 to 19: waves, enemies, debuffs, drops, damage, movement and HUD, death, pickups,
+/// <summary>Waves, enemies, debuffs, drops, damage, movement and HUD, death, pickups,
 /// shooting and mana, played in scene 1.</summary>
 public class CombatTests : Play
 {

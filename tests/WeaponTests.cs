@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 20 to 28: the weapon wheel, the upgrade screen and its save, and the projectiles.</summary>
+/// <summary>The weapon wheel, the upgrade screen and its save, and the projectiles.</summary>
 public class WeaponTests : Play
 {
 	static GameObject Mage => GameManager._Instance.Mage;

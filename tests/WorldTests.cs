@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 29 to 32: pooling, time, the camera and the scenery.</summary>
+/// <summary>Pooling, time, the camera and the scenery.</summary>
 public class WorldTests : Play
 {
 	static GameObject Mage => GameManager._Instance.Mage;
