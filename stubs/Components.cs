@@ -2,7 +2,6 @@
 // Standard Assets image effect ColorCorrectionCurves, and the UnityScript number parsing that the
 // scripts call. Plain state only, nothing is drawn or played; see README.md.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
